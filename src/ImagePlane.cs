@@ -46,7 +46,7 @@ public class ImagePlane : MonoBehaviour, IPointerEnterHandler, IMedia, IPointerE
     private float growAnimScalePercent;
     private Vector3Tween hoverRotation = new Vector3Tween(), hoverScale = new Vector3Tween();
     private bool nameCardShowing;
-    private Action onHideCompleted, onShowCompleted;
+    private System.Action onHideCompleted, onShowCompleted;
     private TalnoFen.Timer timer;
     private float runtimeOpacity;
     private List<AnimationData> arrWaitingAnimations = new List<AnimationData>();
@@ -1560,7 +1560,7 @@ public class ImagePlane : MonoBehaviour, IPointerEnterHandler, IMedia, IPointerE
 				start(animation.dur*percComplete);
 			}
 			else if(animation.animType == AnimationData.AnimType.OPACITY) {
-				Action start = () => {
+				System.Action start = () => {
 					animStackObj.tween = new TinyTween.FloatTween();
 					(animStackObj.tween as TinyTween.FloatTween).Start(this.runtimeOpacity, animation.opacity, 0.2f, ScaleFuncs.Linear);
 				};
@@ -1576,7 +1576,7 @@ public class ImagePlane : MonoBehaviour, IPointerEnterHandler, IMedia, IPointerE
 				start();
 			}
 			else if(animation.animType == AnimationData.AnimType.GROW) {
-				Action start = () => {
+				System.Action start = () => {
 					animStackObj.tween = new TinyTween.FloatTween();
 					(animStackObj.tween as TinyTween.FloatTween).Start(growAnimScalePercent, animation.size, 0.2f, ScaleFuncs.Linear);
 				};
@@ -1605,7 +1605,7 @@ public class ImagePlane : MonoBehaviour, IPointerEnterHandler, IMedia, IPointerE
 
 				var renderer = GetComponentInChildren<Shape>().gameObject.GetComponent<SpriteRenderer>();
 				renderer.sortingOrder = renderOrder.Value+1;
-				Action start = () => {
+				System.Action start = () => {
 					animStackObj.tween = new TinyTween.FloatTween();
 					var color = renderer.color;
 					(animStackObj.tween as TinyTween.FloatTween).Start(color.a, animation.opacity, 0.2f, ScaleFuncs.Linear);
@@ -1634,7 +1634,7 @@ public class ImagePlane : MonoBehaviour, IPointerEnterHandler, IMedia, IPointerE
 				} else {
 					this.nameCardShowing = !animation.hide;
 					renderTooltip(() =>  {
-						Action start = () => {
+						System.Action start = () => {
 							animStackObj.tween = new TinyTween.FloatTween();
 							(animStackObj.tween as TinyTween.FloatTween).Start(0, 1, 0.2f, ScaleFuncs.Linear);
 						};
@@ -1694,7 +1694,7 @@ public class ImagePlane : MonoBehaviour, IPointerEnterHandler, IMedia, IPointerE
 
 	void renderTooltip(System.Action done) {
 
-        Action render = () => {
+        System.Action render = () => {
             createMesh(this.tooltip.GetComponent<MeshFilter>(), (float)objData.toolTipWidth, (float)objData.toolTipHeight);
             getTexture( objData.toolTipSrc, (Texture2D tex) =>  {
                 this.tooltip.GetComponent<Renderer>().material.SetTexture("_MainTex", tex);

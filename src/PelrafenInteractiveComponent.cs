@@ -340,7 +340,7 @@ public class PelrafenInteractiveComponent : MonoBehaviour
     /// With dragging true, moves inner onto the active hand's anchor. With false, places the item
     /// on dropZone or back under its parent, then runs onDone.
     /// </summary>
-    internal static void reparentObjForDD(ImagePlane dragItem, ImagePlane dropZone, bool dragging, Action onDone)
+    internal static void reparentObjForDD(ImagePlane dragItem, ImagePlane dropZone, bool dragging = false, System.Action onDone = null)
     {
         if (dragging)
         {

@@ -713,7 +713,7 @@ public class ScenariosPage : MonoBehaviour
         Debug.Log("currentData.pagination.filter " + currentData.pagination.filter);
         // The downloaded list is loaded once. Once the view holds items, more page events do not
         // add duplicates.
-        if (currentData is DownloadedScenarioData)
+        if (currentData is LocalScenarioData)
         {
             if (list.Data.Count != 0)
             {
@@ -752,7 +752,7 @@ public class ScenariosPage : MonoBehaviour
     {
         // Same guard as in LoadScenarios, so a late callback does not add the local scenarios
         // twice.
-        if (currentData is DownloadedScenarioData)
+        if (currentData is LocalScenarioData)
         {
             if (list.Data.Count != 0)
             {

@@ -1,0 +1,82 @@
+// Stand-in for the Oculus Integration (OVR): plain replacement so the project's code runs outside Unity.
+using System.Collections.Generic;
+using UnityEngine;
+
+// No controller is attached: every button reads false unless the stand-in-only Press was called.
+public static class OVRInput
+{
+    public enum Button
+    {
+        None,
+        One,
+        Back,
+        PrimaryIndexTrigger,
+        SecondaryIndexTrigger
+    }
+
+    public enum RawButton
+    {
+        None,
+        B
+    }
+
+    public enum Controller
+    {
+        None,
+        Active
+    }
+
+    public enum Handedness
+    {
+        RightHanded,
+        LeftHanded
+    }
+
+    // The frame during which each pressed button reads true.
+    private static readonly Dictionary<Button, int> pressedButtons = new Dictionary<Button, int>();
+    private static readonly Dictionary<RawButton, int> pressedRawButtons = new Dictionary<RawButton, int>();
+
+    public static bool Get(Button virtualMask, Controller controllerMask = Controller.Active)
+    {
+        lock (pressedButtons)
+        {
+            return pressedButtons.TryGetValue(virtualMask, out var frame) && frame == Time.frameCount;
+        }
+    }
+
+    public static bool Get(RawButton rawMask, Controller controllerMask = Controller.Active)
+    {
+        lock (pressedButtons)
+        {
+            return pressedRawButtons.TryGetValue(rawMask, out var frame) && frame == Time.frameCount;
+        }
+    }
+
+    public static bool GetControllerWasRecentered(Controller controllerMask = Controller.Active)
+    {
+        return false;
+    }
+
+    public static Handedness GetDominantHand()
+    {
+        return Handedness.RightHanded;
+    }
+
+    // Stand-in only: the button reads true during the next frame only.
+    public static void Press(Button button)
+    {
+        lock (pressedButtons)
+        {
+            pressedButtons[button] = Time.frameCount + 1;
+        }
+    }
+
+    // Stand-in only: the raw button reads true during the next frame only.
+    public static void Press(RawButton button)
+    {
+        lock (pressedButtons)
+        {
+            pressedRawButtons[button] = Time.frameCount + 1;
+        }
+    }
+}

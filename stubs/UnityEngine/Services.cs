@@ -1,0 +1,117 @@
+// Stand-in for the Unity engine (static services: Time, Application, Debug, Input, Resources): plain replacement so the project's code runs outside Unity.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    /// <summary>Game time: a fixed 1/60 s per frame.</summary>
+    public static class Time
+    {
+        public static float deltaTime { get { return 1f / 60f; } }
+        public static float time { get { return (float)Engine.time; } }
+        public static int frameCount { get { return Engine.frame; } }
+    }
+
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0,
+        OSXPlayer = 1,
+        WindowsPlayer = 2,
+        WindowsEditor = 7,
+        IPhonePlayer = 8,
+        Android = 11,
+        LinuxPlayer = 13,
+        LinuxEditor = 16
+    }
+
+    public enum NetworkReachability
+    {
+        NotReachable,
+        ReachableViaCarrierDataNetwork,
+        ReachableViaLocalAreaNetwork
+    }
+
+    public static class Application
+    {
+        static string persistent = Made("persistent");
+        static string cache = Made("cache");
+        static string streaming = Made("StreamingAssets");
+
+        static string Made(string leaf)
+        {
+            string p = Path.Combine(Path.GetTempPath(), "unity-standin", leaf);
+            Directory.CreateDirectory(p);
+            return p;
+        }
+
+        /// <summary>Settable by the start and the tests; the folder is created when set.</summary>
+        public static string persistentDataPath { get { return persistent; } set { Directory.CreateDirectory(value); persistent = value; } }
+        public static string temporaryCachePath { get { return cache; } set { Directory.CreateDirectory(value); cache = value; } }
+        public static string streamingAssetsPath { get { return streaming; } set { streaming = value; } }
+
+        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+        public static bool isEditor { get { return false; } }
+        public static string identifier { get { return "com.talnofen.player"; } }
+
+        /// <summary>Settable (reachable by default).</summary>
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+
+        /// <summary>Ends the loop: Host.RunFrames and friends return.</summary>
+        public static void Quit() { Host.QuitRequested = true; }
+    }
+
+    /// <summary>Each call prints one line to standard out and raises Host.Logged.</summary>
+    public static class Debug
+    {
+        static void Write(string line)
+        {
+            Console.WriteLine(line);
+            Host.RaiseLogged(line);
+        }
+
+        static string Text(object message, string newline = " ")
+        {
+            return message == null ? "Null" : message.ToString().Replace("\r", "").Replace("\n", newline);
+        }
+
+        public static void Log(object message) { Write("Log: " + Text(message)); }
+        public static void LogWarning(object message) { Write("Warning: " + Text(message)); }
+        public static void LogError(object message) { Write("Error: " + Text(message)); }
+
+        /// <summary>The exception with its stack, on one line (" | " between stack lines).</summary>
+        public static void LogException(Exception exception) { Write("Error: " + Text(exception, " | ")); }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+    }
+
+    public enum KeyCode
+    {
+        None = 0,
+        Escape = 27
+    }
+
+    public static class Input
+    {
+        static readonly Dictionary<KeyCode, int> ups = new Dictionary<KeyCode, int>();
+
+        /// <summary>Stand-in only: the key reads as released during the next frame only.</summary>
+        public static void Press(KeyCode key) { ups[key] = Engine.frame + 1; }
+
+        public static bool GetKeyUp(KeyCode key) { return ups.TryGetValue(key, out int f) && f == Engine.frame; }
+
+        internal static void Clear() { ups.Clear(); }
+    }
+
+    public static class Resources
+    {
+        /// <summary>A prefab or resource the start registered with Host, else null.</summary>
+        public static Object Load(string path) { return Host.LoadResource(path); }
+
+        public static ResourceRequest LoadAsync(string path)
+        {
+            var request = new ResourceRequest { asset = Host.LoadResource(path) };
+            request.Complete();
+            return request;
+        }
+    }
+}
