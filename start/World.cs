@@ -77,7 +77,7 @@ public static class World
             backgroundBase = new Color(0.12f, 0.12f, 0.12f, 1), error = Color.red, success = new Color(0.1f, 0.7f, 0.2f, 1)
         };
         var loading = Keep(Go("LoadingIndicator")).AddComponent<AnimateLoadingIndicator>();
-        loading.loadingIndicator = Go("Spinner", loading.transform);
+        loading.loadingIndicator = Go("Spinner", loading.transform, true);
         loading.loadingIndicator.AddComponent<LoadingCircle>();
         loading.loadingIndicator.SetActive(false);
     }

@@ -17,8 +17,5 @@ namespace Proyecto26
         public object Body { get; set; }
 
         public string BodyString { get; set; }
-
-        // Seconds; null waits for as long as the request takes.
-        public int? Timeout { get; set; }
     }
 }

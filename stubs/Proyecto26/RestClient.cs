@@ -15,7 +15,7 @@ namespace Proyecto26
     {
         static RestClientRunner runner;
 
-        public static IPromise<ResponseHelper> Request(RequestHelper options)
+        static IPromise<ResponseHelper> Request(RequestHelper options)
         {
             var promise = new Promise<ResponseHelper>();
             Runner().StartCoroutine(Send(options, promise));
@@ -44,26 +44,6 @@ namespace Proyecto26
         {
             options.Method = "DELETE";
             return Request(options);
-        }
-
-        public static IPromise<ResponseHelper> Get(string url)
-        {
-            return Get(new RequestHelper { Uri = url });
-        }
-
-        public static IPromise<ResponseHelper> Post(string url, object body)
-        {
-            return Post(new RequestHelper { Uri = url, Body = body });
-        }
-
-        public static IPromise<ResponseHelper> Put(string url, object body)
-        {
-            return Put(new RequestHelper { Uri = url, Body = body });
-        }
-
-        public static IPromise<ResponseHelper> Delete(string url)
-        {
-            return Delete(new RequestHelper { Uri = url });
         }
 
         // The coroutine host, made again after Host.Reset (or any Destroy) removed it.
@@ -118,17 +98,7 @@ namespace Proyecto26
                 yield break;
             }
 
-            float start = Time.time;
-            while (!operation.isDone)
-            {
-                if (options.Timeout.HasValue && Time.time - start >= options.Timeout.Value)
-                {
-                    request.Abort();
-                    promise.Reject(new RequestException("Request timeout", false, true, 0, null));
-                    yield break;
-                }
-                yield return null;
-            }
+            yield return operation;
 
             long code = request.responseCode;
             string text = request.downloadHandler != null ? request.downloadHandler.text : null;

@@ -128,17 +128,14 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+        /// <summary>
+        /// Inactive objects are searched too: the code reads the labels of buttons it has just hidden
+        /// (ScenariosPage.Start and UpdateScenarioButtons).
+        /// </summary>
+        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(true); }
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {
-            // The object's own component is found even while it is inactive (ScenariosPage.Start reads the
-            // label of the "no scenarios" object right after hiding it).
-            T own = GetComponent<T>();
-            if (own != null)
-            {
-                return own;
-            }
             T[] all = GetComponentsInChildren<T>(includeInactive);
             return all.Length > 0 ? all[0] : default(T);
         }
