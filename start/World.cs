@@ -170,7 +170,8 @@ public static class World
         }
         Btn("OfflineButton", filters, page.OnOfflineScenarioFilter, "Offline");
         Btn("BackButton", filters, page.GoBackToScenarios, "Back");
-        page.searchSettings = Go("SearchSettings", filters).AddComponent<PelrafenSearchSettings>();
+        // The search bar stays active, so its panel has started before any list or filter handler uses it.
+        page.searchSettings = Go("SearchBar", null, true).AddComponent<PelrafenSearchSettings>();
         Field("SearchBlock", page.searchSettings.transform, page.SelectHandler);
         Btn("ClearSearchButton", filters, page.OnClearSearch, "Clear");
     }

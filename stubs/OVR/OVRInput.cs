@@ -79,4 +79,14 @@ public static class OVRInput
             pressedRawButtons[button] = Time.frameCount + 1;
         }
     }
+
+    // Forgets every press; Host.Reset calls it, since the frame count starts again from 0.
+    internal static void Clear()
+    {
+        lock (pressedButtons)
+        {
+            pressedButtons.Clear();
+            pressedRawButtons.Clear();
+        }
+    }
 }

@@ -128,6 +128,7 @@ namespace UnityEngine
                 SynchronizationContext.SetSynchronizationContext(previous);
             }
             Input.Clear();
+            OVRInput.Clear();
             QuitRequested = false;
         }
     }
