@@ -26,7 +26,7 @@ public static class Haptics
         _clip = new OVRHapticsClip(sampleCount);
         for (int i = 0; i < _clip.Capacity; i++)
         {
-            float v = 0.5f + 0.5f * Mathf.Sin(i / sampleCount * 5.0f * Mathf.PI * 2);
+            float v = 0.5f + 0.5f * Mathf.Sin((float)i / sampleCount * 5.0f * Mathf.PI * 2);
             // Scaling v (0 to 1) by 155 keeps every sample between 0 and 155.
             _clip.WriteSample((byte)(v * 155));
         }

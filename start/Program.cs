@@ -7,7 +7,8 @@ using UnityEngine;
 /// <summary>
 /// Starts the program: points its settings at the backend, registers the scenes, loads the first one and
 /// runs the frame loop, taking the headset's commands from standard input.
-/// Arguments: [--server http://127.0.0.1:5080] [--data DIR] [--bundled] [--scene NAME (e.g. LoginScene, behind the store check)]
+/// Arguments: [--server http://127.0.0.1:5080] [--data DIR (persistent data and cache)] [--assets DIR (StreamingAssets)]
+/// [--bundled] [--scene NAME (e.g. LoginScene, behind the store check)]
 /// </summary>
 public static class Program
 {
@@ -15,15 +16,17 @@ public static class Program
     {
         string server = "http://127.0.0.1:5080";
         string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "vrplayer");
+        string assets = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StreamingAssets");
         string entry = World.ENTRY;
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--server") server = args[++i];
             else if (args[i] == "--data") data = args[++i];
+            else if (args[i] == "--assets") assets = args[++i];
             else if (args[i] == "--bundled") entry = World.BUNDLED_ENTRY;
             else if (args[i] == "--scene") entry = args[++i];
         }
-        Configure(AppDomain.CurrentDomain.BaseDirectory, data, server);
+        Configure(assets, data, server);
         World.Register();
         Host.LoadScene(entry);
 
@@ -54,9 +57,9 @@ public static class Program
     }
 
     /// <summary>Sets the app's folders and writes the settings that point it at the backend.</summary>
-    public static void Configure(string baseDir, string dataDir, string server)
+    public static void Configure(string assetsDir, string dataDir, string server)
     {
-        Application.streamingAssetsPath = Path.Combine(baseDir, "StreamingAssets");
+        Application.streamingAssetsPath = assetsDir;
         Application.persistentDataPath = Path.Combine(dataDir, "persistent");
         Application.temporaryCachePath = Path.Combine(dataDir, "cache");
         Directory.CreateDirectory(Application.persistentDataPath);

@@ -21,7 +21,7 @@ public sealed class App : IDisposable
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Server.Start(0, Path.Combine(Base, "data"));
         CopyFolder(Path.Combine(Base, "StreamingAssets"), Path.Combine(Dir, "StreamingAssets"));
-        Program.Configure(Dir, Dir, Server.Url);
+        Program.Configure(Path.Combine(Dir, "StreamingAssets"), Dir, Server.Url);
         World.Register();
         if (scene != null)
         {

@@ -1,0 +1,295 @@
+using System;
+using System.IO;
+using System.Linq;
+using Models;
+using Services;
+using SimpleJSON;
+using TalnoFen;
+using UnityEngine;
+using Xunit;
+
+public class RuleTests
+{
+    static string J(string s) => s.Replace('\'', '"');
+    static ActionData Act(string json) => new ActionData(JSON.Parse(J(json)));
+    static void Fire(string json, string thisObj = null) => Iris.fireActions(new[] { Act(json) }, thisObj);
+    static string Var(string id) => Iris.GetVariableById(id).value;
+
+    const string Vars = "{'id':'9','name':'hit','value':'no'},{'id':'1','name':'count','value':'5'},{'id':'2','name':'word','value':'Fire Safety'},{'id':'4','name':'limit','value':'70'}";
+
+    /// <summary>Loads the scenario through Iris.Load; no frames run, so the first scene's fade never ends.</summary>
+    static void Load(App app, string scenes, string project = "'isscored':true,'passinggrade':60")
+    {
+        // A file per load: Iris.LoadJSON leaves its reader open, so the same path cannot be written again.
+        string path = Path.Combine(app.Dir, Path.GetRandomFileName());
+        File.WriteAllText(path, J("{'projectdata':{" + project + ",'variables':[" + Vars + "]},'scenes':[" + scenes + "]}"));
+        var fade = new GameObject("FadeTransition");
+        fade.tag = "FadeTransition";
+        fade.AddComponent<SceneFadeTransition>();
+        Iris.Load(path, null, false);
+        Iris.setCurrSceneById("s1");
+    }
+
+    const string Scenes = "{'id':'s1','objects':[{'id':'h','type':'hotspot','actions':[]}]},{'id':'s2','objects':[]}";
+
+    static string C(string condition, string obj, string target = null, string obj2 = null) =>
+        "{'condition':'" + condition + "','object':'" + obj + "'" + (target == null ? "" : ",'target':'" + target + "'")
+        + (obj2 == null ? "" : ",'object2':'" + obj2 + "'") + "}";
+
+    /// <summary>True when a modifyvariable action gated by these conditions fires.</summary>
+    static bool Passes(string conditions, bool or = false, string thisObj = null)
+    {
+        Fire("{'action':'modifyvariable','target':'9','modtype':'set','value':'no'}");
+        Fire("{'action':'modifyvariable','target':'9','modtype':'set','value':'yes','bOr':'" + or + "','conditions':[" + conditions + "]}", thisObj);
+        return Var("9") == "yes";
+    }
+
+    static string Mod(string start, string op, string value)
+    {
+        Fire("{'action':'modifyvariable','target':'2','modtype':'set','value':'" + start + "'}");
+        Fire("{'action':'modifyvariable','target':'2','modtype':'" + op + "','value':'" + value + "'}");
+        return Var("2");
+    }
+
+    [Fact]
+    public void FlagConditionsFollowTheObjectsRuntimeStateAndDropsAndAnUnknownObjectFailsEvenNegated()
+    {
+        using (var app = new App(null))
+        {
+            Load(app, Scenes);
+            var kinds = new[] { ("visited", Iris.FSHOWN), ("shown", Iris.FSHOWN), ("selected", Iris.FCLICKED),
+                ("correct", Iris.FCORRECT), ("answered", Iris.FANSWERED), ("played", Iris.FPLAYED) };
+            foreach (var (kind, flag) in kinds)
+            {
+                Iris.resetRuntimeFlag("h");
+                Assert.False(Passes(C(kind, "h")), kind);
+                Assert.True(Passes(C("not" + kind, "h")), kind);
+                Iris.setRuntimeFlag("h", flag);
+                Assert.True(Passes(C(kind, "h")), kind);
+                Assert.False(Passes(C("not" + kind, "h")), kind);
+            }
+            Assert.False(Passes(C("notvisited", "ghost")));
+
+            Iris.ddState["crate"] = "shelf";
+            Assert.True(Passes(C("dropped", "shelf"), thisObj: "crate"));
+            Assert.False(Passes(C("dropped", "shelf"), thisObj: "box"));
+            Assert.False(Passes(C("notdropped", "crate")));
+            Assert.True(Passes(C("notdropped", "box")));
+            Assert.True(Passes(C("containsobj", "shelf", obj2: "crate")));
+            Assert.False(Passes(C("containsobj", "table", obj2: "crate")));
+        }
+    }
+
+    [Fact]
+    public void ComparisonsUseTheScoreForObjectZeroNumbersForVariablesAndExactOrCaseFreeText()
+    {
+        using (var app = new App(null))
+        {
+            Load(app, Scenes);
+            Fire("{'action':'setscore','target':'70'}");
+            Assert.True(Passes(C("greater", "0", "69")));
+            Assert.False(Passes(C("greater", "0", "70")));
+            Assert.True(Passes(C("gtequal", "0", "70")));
+            Assert.False(Passes(C("less", "0", "70")));
+            Assert.True(Passes(C("ltequal", "0", "70")));
+            Assert.True(Passes(C("equal", "0", "%LIMIT%")));
+            Assert.False(Passes(C("notequal", "0", "70")));
+
+            Assert.True(Passes(C("less", "1", "10")));
+            Assert.True(Passes(C("greater", "1", "4.5")));
+            Assert.True(Passes(C("gtequal", "1", "5.0")));
+            Assert.False(Passes(C("equal", "1", "5.0")));
+            Assert.False(Passes(C("greater", "2", "1")));
+            Assert.False(Passes(C("less", "2", "1")));
+
+            Assert.True(Passes(C("equal", "2", "Fire Safety")));
+            Assert.False(Passes(C("equal", "2", "fire safety")));
+            Assert.True(Passes(C("notequal", "2", "fire safety")));
+            Assert.True(Passes(C("contains", "2", "SAFE")));
+            Assert.False(Passes(C("contains", "2", "e.S")));
+            Assert.False(Passes(C("notcontains", "2", "safe")));
+            Assert.True(Passes(C("notcontains", "2", "(")));
+        }
+    }
+
+    [Fact]
+    public void AndNeedsEveryConditionOrNeedsAnyAndNoConditionsAlwaysFire()
+    {
+        using (var app = new App(null))
+        {
+            Load(app, Scenes);
+            string t = C("equal", "1", "5"), f = C("equal", "1", "6");
+            Assert.True(Passes(""));
+            Assert.True(Passes(t + "," + t));
+            Assert.False(Passes(t + "," + f));
+            Assert.False(Passes(f + "," + t));
+            Assert.True(Passes(f + "," + t, or: true));
+            Assert.True(Passes(t + "," + f, or: true));
+            Assert.False(Passes(f + "," + f, or: true));
+        }
+    }
+
+    [Fact]
+    public void VariableActionsDoIntegerFloatOrTextArithmeticAndLeaveWhatDoesNotApply()
+    {
+        using (var app = new App(null))
+        {
+            Load(app, Scenes);
+            Assert.Equal("5", Mod("2", "add", "3"));
+            Assert.Equal("3.5", Mod("2.5", "add", "1"));
+            Assert.Equal("abcde", Mod("abc", "add", "de"));
+            Assert.Equal("7", Mod("2", "add", "%count%"));
+            Assert.Equal("abc", Mod("abcdef", "subtract", "def"));
+            Assert.Equal("abcdef", Mod("abcdef", "subtract", "abc"));
+            Assert.Equal("-2", Mod("5", "subtract", "7"));
+            Assert.Equal("10", Mod("4", "multiply", "2.5"));
+            Assert.Equal("abc", Mod("abc", "multiply", "2"));
+            Assert.Equal("3.33", Mod("10", "divide", "3"));
+            Assert.Equal("10", Mod("10", "divide", "0"));
+            Assert.Equal("2", Mod("2.5", "round", ""));
+            Assert.Equal("4", Mod("3.5", "round", ""));
+            Assert.Equal("5 left of 70", Mod("x", "set", "%count% left of %limit%"));
+        }
+    }
+
+    [Fact]
+    public void TokensOfVariablesTimersOfEverySceneAndTheScoreAreReplacedIgnoringCase()
+    {
+        using (var app = new App(null))
+        {
+            Load(app, "{'id':'s1','objects':[{'id':'up','type':'timer','varid':'6','style':{'time':30,'countDown':false},'actions':[]}]},"
+                + "{'id':'s2','objects':[{'id':'down','type':'timer','varid':'3','style':{'time':60,'countDown':true},'actions':[]}]}");
+            Assert.Equal("60 s, 0 s", Iris.GetVariableValue("%Timer3% s, %timer6% s"));
+            Assert.Equal("You scored 0, Fire Safety %nope%", Iris.GetVariableValue("You scored %SCORE%, %Word% %nope%"));
+            Fire("{'action':'setscore','target':'75'}");
+            Assert.Equal("You scored 75", Iris.GetVariableValue("You scored %score%"));
+            Assert.True(Iris.TextContainsVariable("at %TIMER3%"));
+            Assert.False(Iris.TextContainsVariable("at %Timer5%"));
+        }
+    }
+
+    [Fact]
+    public void ScoreIsThePercentOfCorrectAnswersUntilAScoreActionTakesOverAndPassingNeedsAnAnswer()
+    {
+        using (var app = new App(null))
+        {
+            string q = "{'id':'qN','type':'question','txt':'?','actions':[[],[]]}";
+            Load(app, "{'id':'s1','objects':[" + string.Join(",", new[] { "1", "2", "3" }.Select(n => q.Replace("N", n))) + "]}");
+            Assert.Equal(0, Iris.calcScore());
+            Iris.questionAnswers["q1"] = true;
+            Iris.questionAnswers["q2"] = true;
+            Assert.Equal(66, Iris.calcScore());
+            Assert.True(Iris.isPassed());
+            Assert.True(Passes("{'condition':'pass'}"));
+            Iris.questionAnswers["q2"] = false;
+            Assert.Equal(33, Iris.calcScore());
+            Assert.False(Iris.isPassed());
+            Assert.True(Passes("{'condition':'notpass'}"));
+
+            Fire("{'action':'addscore','target':'50'}");
+            Fire("{'action':'addscore','target':'30'}");
+            Assert.Equal(80, Iris.calcScore());
+            Assert.True(Iris.isPassed());
+            Iris.questionAnswers.Clear();
+            Assert.False(Iris.isPassed());
+            Fire("{'action':'setscore','target':'10'}");
+            Assert.Equal(10, Iris.calcScore());
+
+            Load(app, "{'id':'s1','objects':[" + q.Replace("N", "1") + "]}", "'isscored':false");
+            Iris.questionAnswers["q1"] = true;
+            Assert.Equal(100, Iris.calcScore());
+            Assert.False(Iris.isPassed());
+        }
+    }
+
+    [Fact]
+    public void ScenarioParserFillsAbsentKeysWithDefaultsAndRegistersChildrenBeforeTheirParent()
+    {
+        string json = J("{'projectdata':{'xapiendpoint':'http://lrs/','variables':[{'id':'1','name':'count','value':'5'}]},'scenes':["
+            + "{'id':'s1','objects':[{'id':'g','type':'group','actions':[],'objects':[{'id':'c','type':'hotspot','actions':[]}]},"
+            + "{'id':'h','type':'hotspot','bTrans':true,'width':0.5,'rotation':{'x':3.14159265,'y':1.57079633,'z':0},'hoverin':[],"
+            + "'actions':[{'action':'show','target':'c','timeout':2000,'bOr':true,'conditions':[{'condition':'visited','object':'s1'}]}]},"
+            + "{'id':'f','type':'image','fixed':true,'opacity':0.5,'actions':[]},"
+            + "{'id':'q','type':'question','txt':'Q?','correctchoice':1,'actions':[[{'action':'addscore','target':'5'}],[]]}],"
+            + "'timers':[{'time':1500,'actions':[{'action':'hide','target':'h'}]}]},"
+            + "{'id':'s2','duration':-5,'default_yaw':90,'objects':[],'actionsShow':[{'action':'play'}]}]}");
+        var s = new ScenarioData(JSON.Parse(json));
+        Assert.Equal(new[] { "http://lrs/", null, null }, new[] { s.xapiendpoint, s.lrsUser, s.lrsPassword });
+        Assert.Equal("%count%", s.variables.Single().substitutionName);
+
+        SceneData one = s.sceneLookupTable["s1"], two = s.sceneLookupTable["s2"];
+        Assert.Equal((60000f, 0f, 0, 1), (one.duration, one.default_yaw, one.actionsShow.Length, one.timers.Length));
+        Assert.Equal((60000f, 90f, TalnoFen.Action.PLAY), (two.duration, two.default_yaw, two.actionsShow[0].action));
+        Assert.Equal(1500f, one.timers[0].time);
+        Assert.Equal(4, one.getSceneChildObjects().Length);
+
+        ObjectData c = s.objectLookupTable["c"], g = s.objectLookupTable["g"], h = s.objectLookupTable["h"],
+            f = s.objectLookupTable["f"], q = s.objectLookupTable["q"];
+        Assert.Same(g, c.parent);
+        Assert.Equal((0, 1, 0), (c.distance, h.distance, f.distance));
+        Assert.Equal((1f, 0f, 0.5f, 1f), (g.opacity, h.opacity, f.opacity, h.volume));
+        Assert.Equal((0.0, 0.5), (g.width, h.width));
+        Assert.Equal(180f, h.rotation.x, 2);
+        Assert.Equal(-90f, h.rotation.y, 2);
+        Assert.Empty(h.hoverin);
+        Assert.Null(g.hoverin);
+
+        ActionData show = h.actions[0], add = q.questionChoiceActions[0][0];
+        Assert.Equal((2000, true, Condition.VISITED, "s1"), (show.timeout, show.bOr, show.conditions[0].condition, show.conditions[0].objectid));
+        Assert.Equal((-1, false, TalnoFen.Action.ADDSCORE), (add.timeout, add.bOr, add.action));
+        Assert.Null(add.conditions);
+        Assert.Null(q.actions);
+        Assert.Equal((1, -1, "question-card-lettered"), (q.correctchoice, h.correctchoice, q.appearance.name));
+
+        Assert.Throws<ArgumentException>(() => new ScenarioData(JSON.Parse(J("{'projectdata':{},'scenes':[{'id':'s1'},{'id':'s1'}]}"))));
+    }
+
+    [Fact]
+    public void LocalScenariosAreAddedOncePerIdFoundByIdAndDeletedOneOrAll()
+    {
+        using (var app = new App(null))
+        {
+            Assert.Empty(LocalScenariosManager.Load());
+            LocalScenariosManager.Add(new Scenario { id = 1, name = "One" });
+            LocalScenariosManager.Add(new Scenario { id = 2, name = "Two" });
+            Assert.Equal(2, LocalScenariosManager.Add(new Scenario { id = 1, name = "Again" }).Count);
+            Assert.Equal("One", LocalScenariosManager.FindById(1).name);
+            Assert.Null(LocalScenariosManager.FindById(3));
+
+            LocalScenariosManager.DeleteLocalScenario(new Scenario { id = 1 });
+            LocalScenariosManager.DeleteLocalScenario(new Scenario { id = 7 });
+            Assert.Equal(new[] { 2 }, LocalScenariosManager.Load().Select(x => x.id).ToArray());
+            LocalScenariosManager.Delete();
+            Assert.Empty(LocalScenariosManager.Load());
+        }
+    }
+
+    [Fact]
+    public void HudSizeComesFromTheExactModelThenALowercaseSamsungPrefixThenAFreshDefault()
+    {
+        Assert.Equal(0.47f, HudSizes.GetDimensions("Oculus Pacific").top);
+        Assert.Same(HudSizes.GetDimensions("Oculus GearVR"), HudSizes.GetDimensions("samsung SM-G950F"));
+        HudSizes.HudDim other = HudSizes.GetDimensions("Samsung SM-G950F");
+        Assert.Equal((0.45f, 0.5f, 0.5f), (other.top, other.bottom, other.width));
+        Assert.NotSame(other, HudSizes.GetDimensions("Samsung SM-G950F"));
+    }
+
+    [Fact]
+    public void EachPaginationTypeGivesItsSortOrCategoryFilterAndLabelFromTheFirstPage()
+    {
+        string Of(PaginationType type)
+        {
+            Pagination p = Pagination.GetPagination(type);
+            return p.page + " " + p.last + " " + (p.sort == null ? "-" : p.sort.property + "," + p.sort.direction)
+                + " " + (p.filter ?? "-") + " '" + p.displayName + "'";
+        }
+        Assert.Equal("0 False - - ''", Of(PaginationType.DEFAULT));
+        Assert.Equal("0 False name,asc - 'AZ'", Of(PaginationType.NAME));
+        Assert.Equal("0 False - - 'Offline'", Of(PaginationType.OFFLINE));
+        Assert.Equal("0 False likedCount,desc - 'Trending'", Of(PaginationType.TRENDING));
+        Assert.Equal("0 False viewCount,desc - 'Most viewed'", Of(PaginationType.VIEWCOUNT));
+        Assert.Equal("0 False lastPublish,desc - 'Newest'", Of(PaginationType.PUBLISHDATE));
+        Assert.Equal("0 False - category:Education 'Education'", Of(PaginationType.EDUCATION));
+        Assert.Equal("0 False - category:Entertainment 'Entertainment'", Of(PaginationType.ENTERTAINMENT));
+    }
+}
