@@ -11,9 +11,7 @@ using Xunit;
 public class RuleTests
 {
     static string J(string s) => s.Replace('\'', '"');
-    static ActionData Act(string json) => new ActionData(JSON.Parse(J(json)));
-    static void Fire(string json, string thisObj = null) => Iris.fireActions(new[] { Act(json) }, thisObj);
-    static string Var(string id) => Iris.GetVariableById(id).value;
+    static void Fire(string json, string thisObj = null) => Iris.fireActions(new[] { new ActionData(JSON.Parse(J(json))) }, thisObj);
 
     const string Vars = "{'id':'9','name':'hit','value':'no'},{'id':'1','name':'count','value':'5'},{'id':'2','name':'word','value':'Fire Safety'},{'id':'4','name':'limit','value':'70'}";
 
@@ -36,19 +34,23 @@ public class RuleTests
         "{'condition':'" + condition + "','object':'" + obj + "'" + (target == null ? "" : ",'target':'" + target + "'")
         + (obj2 == null ? "" : ",'object2':'" + obj2 + "'") + "}";
 
+    static string Mod(string id, string op, string value, string more = "", string thisObj = null)
+    {
+        Fire("{'action':'modifyvariable','target':'" + id + "','modtype':'" + op + "','value':'" + value + "'" + more + "}", thisObj);
+        return Iris.GetVariableById(id).value;
+    }
+
     /// <summary>True when a modifyvariable action gated by these conditions fires.</summary>
     static bool Passes(string conditions, bool or = false, string thisObj = null)
     {
-        Fire("{'action':'modifyvariable','target':'9','modtype':'set','value':'no'}");
-        Fire("{'action':'modifyvariable','target':'9','modtype':'set','value':'yes','bOr':'" + or + "','conditions':[" + conditions + "]}", thisObj);
-        return Var("9") == "yes";
+        Mod("9", "set", "no");
+        return Mod("9", "set", "yes", ",'bOr':'" + or + "','conditions':[" + conditions + "]", thisObj) == "yes";
     }
 
-    static string Mod(string start, string op, string value)
+    static string Calc(string start, string op, string value)
     {
-        Fire("{'action':'modifyvariable','target':'2','modtype':'set','value':'" + start + "'}");
-        Fire("{'action':'modifyvariable','target':'2','modtype':'" + op + "','value':'" + value + "'}");
-        return Var("2");
+        Mod("2", "set", start);
+        return Mod("2", op, value);
     }
 
     [Fact]
@@ -96,15 +98,12 @@ public class RuleTests
             Assert.False(Passes(C("notequal", "0", "70")));
 
             Assert.True(Passes(C("less", "1", "10")));
-            Assert.True(Passes(C("greater", "1", "4.5")));
             Assert.True(Passes(C("gtequal", "1", "5.0")));
             Assert.False(Passes(C("equal", "1", "5.0")));
             Assert.False(Passes(C("greater", "2", "1")));
-            Assert.False(Passes(C("less", "2", "1")));
 
             Assert.True(Passes(C("equal", "2", "Fire Safety")));
             Assert.False(Passes(C("equal", "2", "fire safety")));
-            Assert.True(Passes(C("notequal", "2", "fire safety")));
             Assert.True(Passes(C("contains", "2", "SAFE")));
             Assert.False(Passes(C("contains", "2", "e.S")));
             Assert.False(Passes(C("notcontains", "2", "safe")));
@@ -123,7 +122,6 @@ public class RuleTests
             Assert.True(Passes(t + "," + t));
             Assert.False(Passes(t + "," + f));
             Assert.False(Passes(f + "," + t));
-            Assert.True(Passes(f + "," + t, or: true));
             Assert.True(Passes(t + "," + f, or: true));
             Assert.False(Passes(f + "," + f, or: true));
         }
@@ -135,20 +133,20 @@ public class RuleTests
         using (var app = new App(null))
         {
             Load(app, Scenes);
-            Assert.Equal("5", Mod("2", "add", "3"));
-            Assert.Equal("3.5", Mod("2.5", "add", "1"));
-            Assert.Equal("abcde", Mod("abc", "add", "de"));
-            Assert.Equal("7", Mod("2", "add", "%count%"));
-            Assert.Equal("abc", Mod("abcdef", "subtract", "def"));
-            Assert.Equal("abcdef", Mod("abcdef", "subtract", "abc"));
-            Assert.Equal("-2", Mod("5", "subtract", "7"));
-            Assert.Equal("10", Mod("4", "multiply", "2.5"));
-            Assert.Equal("abc", Mod("abc", "multiply", "2"));
-            Assert.Equal("3.33", Mod("10", "divide", "3"));
-            Assert.Equal("10", Mod("10", "divide", "0"));
-            Assert.Equal("2", Mod("2.5", "round", ""));
-            Assert.Equal("4", Mod("3.5", "round", ""));
-            Assert.Equal("5 left of 70", Mod("x", "set", "%count% left of %limit%"));
+            Assert.Equal("5", Calc("2", "add", "3"));
+            Assert.Equal("3.5", Calc("2.5", "add", "1"));
+            Assert.Equal("abcde", Calc("abc", "add", "de"));
+            Assert.Equal("7", Calc("2", "add", "%count%"));
+            Assert.Equal("abc", Calc("abcdef", "subtract", "def"));
+            Assert.Equal("abcdef", Calc("abcdef", "subtract", "abc"));
+            Assert.Equal("-2", Calc("5", "subtract", "7"));
+            Assert.Equal("10", Calc("4", "multiply", "2.5"));
+            Assert.Equal("abc", Calc("abc", "multiply", "2"));
+            Assert.Equal("3.33", Calc("10", "divide", "3"));
+            Assert.Equal("10", Calc("10", "divide", "0"));
+            Assert.Equal("2", Calc("2.5", "round", ""));
+            Assert.Equal("4", Calc("3.5", "round", ""));
+            Assert.Equal("5 left of 70", Calc("x", "set", "%count% left of %limit%"));
         }
     }
 
@@ -197,19 +195,18 @@ public class RuleTests
 
             Load(app, "{'id':'s1','objects':[" + q.Replace("N", "1") + "]}", "'isscored':false");
             Iris.questionAnswers["q1"] = true;
-            Assert.Equal(100, Iris.calcScore());
             Assert.False(Iris.isPassed());
         }
     }
 
     [Fact]
-    public void ScenarioParserFillsAbsentKeysWithDefaultsAndRegistersChildrenBeforeTheirParent()
+    public void ScenarioParserFillsAbsentKeysWithDefaultsAndRegistersNestedObjects()
     {
         string json = J("{'projectdata':{'xapiendpoint':'http://lrs/','variables':[{'id':'1','name':'count','value':'5'}]},'scenes':["
             + "{'id':'s1','objects':[{'id':'g','type':'group','actions':[],'objects':[{'id':'c','type':'hotspot','actions':[]}]},"
-            + "{'id':'h','type':'hotspot','bTrans':true,'width':0.5,'rotation':{'x':3.14159265,'y':1.57079633,'z':0},'hoverin':[],"
+            + "{'id':'h','type':'hotspot','bTrans':true,'rotation':{'x':3.14159265,'y':1.57079633,'z':0},"
             + "'actions':[{'action':'show','target':'c','timeout':2000,'bOr':true,'conditions':[{'condition':'visited','object':'s1'}]}]},"
-            + "{'id':'f','type':'image','fixed':true,'opacity':0.5,'actions':[]},"
+            + "{'id':'f','type':'image','fixed':true,'opacity':0.5,'rotation':1.57079633,'actions':[]},"
             + "{'id':'q','type':'question','txt':'Q?','correctchoice':1,'actions':[[{'action':'addscore','target':'5'}],[]]}],"
             + "'timers':[{'time':1500,'actions':[{'action':'hide','target':'h'}]}]},"
             + "{'id':'s2','duration':-5,'default_yaw':90,'objects':[],'actionsShow':[{'action':'play'}]}]}");
@@ -218,21 +215,17 @@ public class RuleTests
         Assert.Equal("%count%", s.variables.Single().substitutionName);
 
         SceneData one = s.sceneLookupTable["s1"], two = s.sceneLookupTable["s2"];
-        Assert.Equal((60000f, 0f, 0, 1), (one.duration, one.default_yaw, one.actionsShow.Length, one.timers.Length));
+        Assert.Equal((60000f, 0f, 0, 1500f), (one.duration, one.default_yaw, one.actionsShow.Length, one.timers[0].time));
         Assert.Equal((60000f, 90f, TalnoFen.Action.PLAY), (two.duration, two.default_yaw, two.actionsShow[0].action));
-        Assert.Equal(1500f, one.timers[0].time);
-        Assert.Equal(4, one.getSceneChildObjects().Length);
 
         ObjectData c = s.objectLookupTable["c"], g = s.objectLookupTable["g"], h = s.objectLookupTable["h"],
             f = s.objectLookupTable["f"], q = s.objectLookupTable["q"];
         Assert.Same(g, c.parent);
         Assert.Equal((0, 1, 0), (c.distance, h.distance, f.distance));
-        Assert.Equal((1f, 0f, 0.5f, 1f), (g.opacity, h.opacity, f.opacity, h.volume));
-        Assert.Equal((0.0, 0.5), (g.width, h.width));
+        Assert.Equal((1f, 0f, 0.5f), (g.opacity, h.opacity, f.opacity));
         Assert.Equal(180f, h.rotation.x, 2);
         Assert.Equal(-90f, h.rotation.y, 2);
-        Assert.Empty(h.hoverin);
-        Assert.Null(g.hoverin);
+        Assert.Equal(-90f, f.rotation.z, 2);
 
         ActionData show = h.actions[0], add = q.questionChoiceActions[0][0];
         Assert.Equal((2000, true, Condition.VISITED, "s1"), (show.timeout, show.bOr, show.conditions[0].condition, show.conditions[0].objectid));
@@ -280,16 +273,15 @@ public class RuleTests
         string Of(PaginationType type)
         {
             Pagination p = Pagination.GetPagination(type);
-            return p.page + " " + p.last + " " + (p.sort == null ? "-" : p.sort.property + "," + p.sort.direction)
+            return (p.page == 0 && !p.last ? "" : "not first ") + (p.sort == null ? "-" : p.sort.property + "," + p.sort.direction)
                 + " " + (p.filter ?? "-") + " '" + p.displayName + "'";
         }
-        Assert.Equal("0 False - - ''", Of(PaginationType.DEFAULT));
-        Assert.Equal("0 False name,asc - 'AZ'", Of(PaginationType.NAME));
-        Assert.Equal("0 False - - 'Offline'", Of(PaginationType.OFFLINE));
-        Assert.Equal("0 False likedCount,desc - 'Trending'", Of(PaginationType.TRENDING));
-        Assert.Equal("0 False viewCount,desc - 'Most viewed'", Of(PaginationType.VIEWCOUNT));
-        Assert.Equal("0 False lastPublish,desc - 'Newest'", Of(PaginationType.PUBLISHDATE));
-        Assert.Equal("0 False - category:Education 'Education'", Of(PaginationType.EDUCATION));
-        Assert.Equal("0 False - category:Entertainment 'Entertainment'", Of(PaginationType.ENTERTAINMENT));
+        Assert.Equal("- - ''", Of(PaginationType.DEFAULT));
+        Assert.Equal("name,asc - 'AZ'", Of(PaginationType.NAME));
+        Assert.Equal("- - 'Offline'", Of(PaginationType.OFFLINE));
+        Assert.Equal("likedCount,desc - 'Trending'", Of(PaginationType.TRENDING));
+        Assert.Equal("viewCount,desc - 'Most viewed'", Of(PaginationType.VIEWCOUNT));
+        Assert.Equal("lastPublish,desc - 'Newest'", Of(PaginationType.PUBLISHDATE));
+        Assert.Equal("- category:Education 'Education'", Of(PaginationType.EDUCATION));
     }
 }

@@ -240,7 +240,7 @@ namespace TalnoFen {
                 }
                 else
                 {
-                    rotation.Set(0f, 0f, (float)rotJSON * r2d * -1.0f);
+                    rotation.Set(0f, 0f, (float)node["rotation"] * r2d * -1.0f);
                 }
             }
             if (node["bounds"] != null)
