@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace EazyTools.SoundManager
 {
-    // One playable UI sound; there is no audio device, so Play only counts.
+    // One playable UI sound; there is no audio device, so Play does nothing.
     public class Audio
     {
         public Audio(int audioID, AudioClip clip, float volume)
@@ -17,11 +17,8 @@ namespace EazyTools.SoundManager
         public int AudioID { get; }
         public AudioClip Clip { get; }
         public float Volume { get; set; }
-        public int PlayCount { get; private set; }
-
         public void Play()
         {
-            PlayCount++;
         }
     }
 
