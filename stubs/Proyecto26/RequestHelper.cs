@@ -9,7 +9,7 @@ namespace Proyecto26
     {
         public string Uri { get; set; }
 
-        // "GET", "POST", "PUT", "DELETE"; the RestClient.Get/Post/Put/Delete helpers set it.
+        // "GET" or "POST"; the RestClient.Get/Post helpers set it.
         public string Method { get; set; }
 
         public Dictionary<string, string> Headers { get; set; } = new Dictionary<string, string>();

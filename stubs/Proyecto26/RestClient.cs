@@ -34,18 +34,6 @@ namespace Proyecto26
             return Request(options);
         }
 
-        public static IPromise<ResponseHelper> Put(RequestHelper options)
-        {
-            options.Method = "PUT";
-            return Request(options);
-        }
-
-        public static IPromise<ResponseHelper> Delete(RequestHelper options)
-        {
-            options.Method = "DELETE";
-            return Request(options);
-        }
-
         // The coroutine host, made again after Host.Reset (or any Destroy) removed it.
         static RestClientRunner Runner()
         {
