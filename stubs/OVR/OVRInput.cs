@@ -34,7 +34,6 @@ public static class OVRInput
 
     // The frame during which each pressed button reads true.
     private static readonly Dictionary<Button, int> pressedButtons = new Dictionary<Button, int>();
-    private static readonly Dictionary<RawButton, int> pressedRawButtons = new Dictionary<RawButton, int>();
 
     public static bool Get(Button virtualMask, Controller controllerMask = Controller.Active)
     {
@@ -44,12 +43,10 @@ public static class OVRInput
         }
     }
 
+    // Raw buttons are never pressed.
     public static bool Get(RawButton rawMask, Controller controllerMask = Controller.Active)
     {
-        lock (pressedButtons)
-        {
-            return pressedRawButtons.TryGetValue(rawMask, out var frame) && frame == Time.frameCount;
-        }
+        return false;
     }
 
     public static bool GetControllerWasRecentered(Controller controllerMask = Controller.Active)
@@ -71,22 +68,12 @@ public static class OVRInput
         }
     }
 
-    // Stand-in only: the raw button reads true during the next frame only.
-    public static void Press(RawButton button)
-    {
-        lock (pressedButtons)
-        {
-            pressedRawButtons[button] = Time.frameCount + 1;
-        }
-    }
-
     // Forgets every press; Host.Reset calls it, since the frame count starts again from 0.
     internal static void Clear()
     {
         lock (pressedButtons)
         {
             pressedButtons.Clear();
-            pressedRawButtons.Clear();
         }
     }
 }

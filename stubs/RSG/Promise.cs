@@ -18,8 +18,6 @@ namespace RSG
 
         // Chains: the returned promise settles as the promise returned by onResolved does.
         IPromise<TOut> Then<TOut>(Func<T, IPromise<TOut>> onResolved);
-
-        IPromise<T> Catch(Action<Exception> onRejected);
     }
 
     // Handlers run synchronously on the thread that settles the promise (the loop thread for RestClient),
@@ -143,26 +141,6 @@ namespace RSG
                     inner.Then(r => next.Resolve(r), ex => next.Reject(ex));
                 },
                 next.Reject);
-            return next;
-        }
-
-        public IPromise<T> Catch(Action<Exception> onRejected)
-        {
-            var next = new Promise<T>();
-            Subscribe(
-                next.Resolve,
-                ex =>
-                {
-                    try
-                    {
-                        onRejected(ex);
-                        next.Resolve(default(T));
-                    }
-                    catch (Exception inner)
-                    {
-                        next.Reject(inner);
-                    }
-                });
             return next;
         }
 

@@ -15,15 +15,8 @@ namespace TMPro
         public enum ContentType
         {
             Standard,
-            Autocorrected,
-            IntegerNumber,
-            DecimalNumber,
-            Alphanumeric,
-            Name,
             EmailAddress,
-            Password,
-            Pin,
-            Custom
+            Password
         }
 
         [System.Serializable]

@@ -9,15 +9,7 @@ namespace TMPro
     {
         Normal = 0,
         Bold = 1,
-        Italic = 2,
-        Underline = 4,
-        LowerCase = 8,
-        UpperCase = 16,
-        SmallCaps = 32,
-        Strikethrough = 64,
-        Superscript = 128,
-        Subscript = 256,
-        Highlight = 512
+        Underline = 4
     }
 
     /// <summary>Text that holds its string, colour and style; nothing is laid out or drawn.</summary>

@@ -7,11 +7,7 @@ namespace UnityEngine
     public enum WrapMode
     {
         Default = 0,
-        Once = 1,
-        Clamp = 1,
-        Loop = 2,
-        PingPong = 4,
-        ClampForever = 8
+        Once = 1
     }
 
     // One clip's playback state. Clips have no data here, so each lasts `length` seconds (1 s).

@@ -8,7 +8,6 @@ namespace UnityEngine
     public enum AudioDataLoadState
     {
         Unloaded,
-        Loading,
         Loaded,
         Failed
     }

@@ -18,8 +18,7 @@ namespace UnityEngine.Networking
             InProgress,
             Success,
             ConnectionError,
-            ProtocolError,
-            DataProcessingError
+            ProtocolError
         }
 
         private static readonly HttpClient Client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
@@ -249,11 +248,6 @@ namespace UnityEngine.Networking
         public override bool isDone
         {
             get { return webRequest.isDone; }
-        }
-
-        public override float progress
-        {
-            get { return webRequest.downloadProgress; }
         }
     }
 }

@@ -12,12 +12,6 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
 
-        public Material sharedMaterial
-        {
-            get { return shared; }
-            set { shared = value; instanced = false; }
-        }
-
         // As in Unity: the first read gives this renderer its own copy of the shared material.
         public Material material
         {

@@ -4,8 +4,6 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        RGB24 = 3,
         RGBA32 = 4,
         ARGB32 = 5
     }
@@ -13,9 +11,7 @@ namespace UnityEngine
     public enum TextureWrapMode
     {
         Repeat,
-        Clamp,
-        Mirror,
-        MirrorOnce
+        Clamp
     }
 
     // Holds its size and settings; no pixels.

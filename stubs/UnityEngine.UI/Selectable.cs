@@ -43,9 +43,7 @@ namespace UnityEngine.UI
         public enum Transition
         {
             None,
-            ColorTint,
-            SpriteSwap,
-            Animation
+            ColorTint
         }
 
         protected enum SelectionState

@@ -8,8 +8,7 @@ namespace UnityEngine.Video
 {
     public enum VideoSource
     {
-        VideoClip,
-        Url
+        VideoClip
     }
 
     public class VideoClip : Object

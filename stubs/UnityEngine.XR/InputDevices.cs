@@ -9,16 +9,11 @@ namespace UnityEngine.XR
     {
         None = 0,
         HeadMounted = 1,
-        Camera = 2,
-        HeldInHand = 4,
         HandTracking = 8,
-        EyeTracking = 16,
         TrackedDevice = 32,
         Controller = 64,
-        TrackingReference = 128,
         Left = 256,
-        Right = 512,
-        Simulated6DOF = 1024
+        Right = 512
     }
 
     /// <summary>A connected device; plain values, so it serialises without loops.</summary>

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine.Component, Behaviour, MonoBehaviour): plain replacement so the project's code runs outside Unity.
-using System;
 using System.Collections;
 
 namespace UnityEngine
@@ -22,12 +21,8 @@ namespace UnityEngine
         internal override void Rename(string value) { owner.name = value; }
 
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
-        public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
     }
 
@@ -77,28 +72,6 @@ namespace UnityEngine
             if (routine != null)
             {
                 routine.done = true;
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in Engine.coroutines)
-            {
-                if (c.owner == this && c.routine == routine)
-                {
-                    c.done = true;
-                }
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine c in Engine.coroutines)
-            {
-                if (c.owner == this)
-                {
-                    c.done = true;
-                }
             }
         }
     }

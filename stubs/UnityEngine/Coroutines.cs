@@ -54,7 +54,6 @@ namespace UnityEngine
         bool finished;
 
         public virtual bool isDone { get { return finished; } }
-        public virtual float progress { get { return finished ? 1f : (allowSceneActivation ? 0f : 0.9f); } }
         public bool allowSceneActivation = true;
         public event Action<AsyncOperation> completed;
 

@@ -18,7 +18,6 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static int assetMode;   // > 0 while a prefab is built
         internal static int deferring;   // > 0 while a scene is built or a clone is made: messages wait
-        internal static Scene activeScene;
         internal static int frame;
         internal static double time;
         internal static bool inFrame;
@@ -414,7 +413,6 @@ namespace UnityEngine
                 }
             }
             FlushDestroys();
-            activeScene = new Scene(name);
             deferring++;
             try
             {
@@ -432,7 +430,7 @@ namespace UnityEngine
             {
                 Activate(r);
             }
-            SceneManager.RaiseSceneLoaded(activeScene, LoadSceneMode.Single);
+            SceneManager.RaiseSceneLoaded(new Scene(), LoadSceneMode.Single);
             op?.Complete();
         }
 
@@ -479,7 +477,6 @@ namespace UnityEngine
             coroutines.Clear();
             startQueue.Clear();
             LoopContext.Clear();
-            activeScene = new Scene("");
             frame = 0;
             time = 0;
         }

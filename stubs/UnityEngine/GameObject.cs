@@ -63,12 +63,9 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                if (req.m_Type0 != null && GetComponent(req.m_Type0) == null)
                 {
-                    if (needed != null && GetComponent(needed) == null)
-                    {
-                        AddComponent(needed);
-                    }
+                    AddComponent(req.m_Type0);
                 }
             }
             var c = (Component)Activator.CreateInstance(type, true);
@@ -88,8 +85,6 @@ namespace UnityEngine
             t = rt;
             return rt;
         }
-
-        internal void SetTransform(Transform tr) { t = tr; }
 
         public T GetComponent<T>()
         {

@@ -127,7 +127,6 @@ namespace UnityEngine
             {
                 SynchronizationContext.SetSynchronizationContext(previous);
             }
-            Input.Clear();
             OVRInput.Clear();
             QuitRequested = false;
         }

@@ -67,7 +67,6 @@ namespace UnityEngine
             }
         }
 
-        public static Object Instantiate(Object original) { return Cloner.Clone(original, null); }
         public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent); }

@@ -6,17 +6,11 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single = 0,
-        Additive = 1
+        Single = 0
     }
 
     public struct Scene
     {
-        readonly string sceneName;
-
-        internal Scene(string name) { sceneName = name; }
-
-        public string name { get { return sceneName; } }
     }
 
     /// <summary>Loads the scenes registered with Host.RegisterScene; a load is applied at the start of the next frame.</summary>

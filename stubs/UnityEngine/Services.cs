@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (static services: Time, Application, Debug, Input, Resources): plain replacement so the project's code runs outside Unity.
 using System;
-using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
@@ -16,13 +15,8 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
         WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
+        Android = 11
     }
 
     public enum NetworkReachability
@@ -90,16 +84,10 @@ namespace UnityEngine
         Escape = 27
     }
 
+    // No keyboard: no key is ever released.
     public static class Input
     {
-        static readonly Dictionary<KeyCode, int> ups = new Dictionary<KeyCode, int>();
-
-        /// <summary>Stand-in only: the key reads as released during the next frame only.</summary>
-        public static void Press(KeyCode key) { ups[key] = Engine.frame + 1; }
-
-        public static bool GetKeyUp(KeyCode key) { return ups.TryGetValue(key, out int f) && f == Engine.frame; }
-
-        internal static void Clear() { ups.Clear(); }
+        public static bool GetKeyUp(KeyCode key) { return false; }
     }
 
     public static class Resources

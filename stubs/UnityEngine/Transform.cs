@@ -35,8 +35,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Vector3 lossyScale
         {
@@ -49,7 +47,6 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
 
         public void SetParent(Transform p) { SetParent(p, true); }
