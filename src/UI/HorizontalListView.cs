@@ -64,7 +64,8 @@ namespace UI
                 scrolling = null;
             }
             currentIndex = Mathf.Clamp(itemIndex, 0, Mathf.Max(0, Data.Count - 1));
-            float viewWidth = GetComponent<RectTransform>() != null ? GetComponent<RectTransform>().rect.width : 0f;
+            RectTransform view = GetComponent<RectTransform>();
+            float viewWidth = view != null ? view.rect.width : 0f;
             float targetX = -currentIndex * (itemWidth + spacing) + normalizedOffset * viewWidth - normalizedPivot * itemWidth;
             if (!gameObject.activeInHierarchy || duration <= 0f)
             {
