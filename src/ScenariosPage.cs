@@ -769,6 +769,7 @@ public class ScenariosPage : MonoBehaviour
         Debug.Log("currentData.pagination.filter " + currentData.pagination.filter);
         Debug.Log("pagination " + currentData.pagination.totalElements);
         // enable/disable noScenariosText and show our scenarios
+        this.noScenariosText.GetComponentInChildren<TextMeshProUGUI>().text = SingletonService.NO_SCENARIO;
         this.noScenariosText.gameObject.SetActive(currentData.Scenarios.Count == 0);
 
         loading.gameObject.SetActive(false);

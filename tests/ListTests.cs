@@ -111,6 +111,14 @@ public class ListTests
             app.Do("click AssignedButton", "wait 1");
             Assert.Empty(Shown());
             Assert.Equal(SingletonService.USE_DOWNLOADED_SCENARIOS_OFFLINE, App.TextOf("NoScenariosText"));
+
+            app.Do("online", "click DownloadedButton", "wait 1", "click AssignedButton");
+            Settle(app, 5);
+            app.Do("click SearchButton", "click SearchBlock");
+            app.Type("zzq");
+            app.Do("key ENTER");
+            app.Until(() => Active("NoScenariosText"));
+            Assert.Equal(SingletonService.NO_SCENARIO, App.TextOf("NoScenariosText"));
         }
     }
 
