@@ -44,7 +44,10 @@ public static class World
         }
     }
 
-    /// <summary>Registers a scene; whichever scene the program starts in also holds the kept singletons.</summary>
+    /// <summary>
+    /// Registers a scene with its EventSystem object (the pointer input module); whichever scene the program starts in
+    /// also holds the kept singletons.
+    /// </summary>
     static void Scene(string name, Action build)
     {
         Host.RegisterScene(name, () =>
@@ -53,6 +56,7 @@ public static class World
             {
                 Kept();
             }
+            Go("EventSystem").AddComponent<PelrafenInputModule>();
             build();
         });
     }
@@ -245,7 +249,6 @@ public static class World
         var plane = go.AddComponent<ImagePlane>();
         Transform t = go.transform;
         plane.parent = root;
-        plane.inner = Mesh("Inner", t);
         plane.model = Go("Model", t);
         plane.model.AddComponent<UnityGLTF.GLTFComponent>();
         plane.modelBase = Go("ModelBase", t);
@@ -261,10 +264,13 @@ public static class World
         plane.effectLayerXAxis = Go("X", plane.effectLayer.transform);
         plane.effectLayerYAxis = Go("Y", plane.effectLayerXAxis.transform);
         plane.effectLayerZAxis = Go("Z", plane.effectLayerYAxis.transform);
+        // inner sits in the effect layers, where a drop puts it back, so spins and effects turn it.
+        plane.inner = Mesh("Inner", plane.effectLayerZAxis.transform);
         plane.canvas = Go("Canvas", t, true).AddComponent<Canvas>();
         plane.canvas.gameObject.AddComponent<OVRRaycaster>();
         plane.canvas.gameObject.AddComponent<BoxCollider>();
         plane.spinCollider = Go("SpinCollider", t).AddComponent<BoxCollider>();
+        plane.spinCollider.enabled = false;
         plane.dropSpot = Go("DropSpot", t);
         return root;
     }

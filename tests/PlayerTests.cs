@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using TalnoFen;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 public class PlayerTests
@@ -84,19 +83,34 @@ public class PlayerTests
             Launch(app, "learner@example.com", "learner123");
             ImagePlane crate = Obj("o_crate");
             // A drag: the trigger goes down on the crate, the pointer moves onto the shelf, the trigger comes up.
-            crate.OnPointerDown(new PointerEventData(null));
-            app.Do("hover Shelf");
-            crate.OnPointerUp(new PointerEventData(null));
+            app.Do("press Crate", "hover Shelf", "release");
             app.Until(() => Shown("o_placed"), 5, "the placed text");
             Assert.Equal("5", Points);
             Assert.Same(Obj("o_shelf").peripheralLayer.transform, crate.transform.parent);
 
-            crate.OnPointerDown(new PointerEventData(null));
-            Host.RunFrames(2);
-            crate.OnPointerUp(new PointerEventData(null));
+            app.Do("press Crate", "release");
             app.Until(() => !Shown("o_placed"), 5, "the placed text hiding");
             Assert.Equal("0", Points);
             Assert.Same(crate.parent.transform, crate.transform.parent);
+        }
+    }
+
+    [Fact]
+    public void ControllerRaySpinsTheGlobeAndRecenterTurnsTheRigAgainstTheHead()
+    {
+        using (var app = new App())
+        {
+            Launch(app, "learner@example.com", "learner123");
+            ImagePlane globe = Obj("o_globe");
+            app.Do("aim 110 0", "press Globe", "aim 116 4", "wait 1");
+            Assert.NotEqual(Vector3.zero, globe.effectLayer.transform.localEulerAngles);
+            app.Do("release");
+            Assert.False(globe.spinCollider.enabled);
+            Assert.True(globe.effectLayer.transform.localEulerAngles == Vector3.zero);
+            Assert.NotEqual(Vector3.zero, globe.inner.transform.localEulerAngles);
+
+            app.Do("look 90 0", "recenter");
+            Assert.Equal(270f, GameObject.FindGameObjectWithTag("CameraBase").transform.localEulerAngles.y, 1);
         }
     }
 

@@ -14,11 +14,14 @@ public static class OVRHaptics
     public static readonly OVRHapticsChannel LeftChannel = new OVRHapticsChannel(0);
     public static readonly OVRHapticsChannel RightChannel = new OVRHapticsChannel(1);
 
-    // One controller's vibration output; there is no device, so it only keeps the last clip.
+    // One controller's vibration output; there is no device, so it keeps the last clip and prints a line for it.
     public class OVRHapticsChannel
     {
+        private readonly string controller;
+
         public OVRHapticsChannel(uint outputIndex)
         {
+            controller = outputIndex == 0 ? "left" : "right";
         }
 
         // Stand-in only: the clip of the last Preempt.
@@ -27,6 +30,7 @@ public static class OVRHaptics
         public void Preempt(OVRHapticsClip clip)
         {
             LastClip = clip;
+            System.Console.WriteLine("[haptics] " + controller + " controller: " + clip.Count + " samples");
         }
     }
 }

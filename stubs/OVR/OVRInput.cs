@@ -34,6 +34,7 @@ public static class OVRInput
 
     // The frame during which each pressed button reads true.
     private static readonly Dictionary<Button, int> pressedButtons = new Dictionary<Button, int>();
+    private static int recenteredFrame = -1;
 
     public static bool Get(Button virtualMask, Controller controllerMask = Controller.Active)
     {
@@ -49,9 +50,10 @@ public static class OVRInput
         return false;
     }
 
+    // True during the frame after the stand-in-only Recenter.
     public static bool GetControllerWasRecentered(Controller controllerMask = Controller.Active)
     {
-        return false;
+        return recenteredFrame == Time.frameCount;
     }
 
     public static Handedness GetDominantHand()
@@ -68,12 +70,19 @@ public static class OVRInput
         }
     }
 
-    // Forgets every press; Host.Reset calls it, since the frame count starts again from 0.
+    // Stand-in only: the headset's recenter, seen during the next frame only.
+    public static void Recenter()
+    {
+        recenteredFrame = Time.frameCount + 1;
+    }
+
+    // Forgets every press and recenter; Host.Reset calls it, since the frame count starts again from 0.
     internal static void Clear()
     {
         lock (pressedButtons)
         {
             pressedButtons.Clear();
         }
+        recenteredFrame = -1;
     }
 }

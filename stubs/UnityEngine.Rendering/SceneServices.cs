@@ -49,11 +49,51 @@ namespace UnityEngine
 
     public static class Physics
     {
-        // There is no physics scene: rays hit nothing.
+        // Rays hit the enabled BoxColliders of active objects: the nearest box the ray enters from outside.
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = default(RaycastHit);
-            return false;
+            float nearest = maxDistance;
+            bool hit = false;
+            foreach (BoxCollider box in Object.FindObjectsOfType<BoxCollider>())
+            {
+                if (!box.enabled)
+                {
+                    continue;
+                }
+                // The ray in the box's own space, where the box is axis-aligned.
+                Vector3 o = box.transform.InverseTransformPoint(origin);
+                Vector3 d = box.transform.InverseTransformPoint(origin + direction) - o;
+                Vector3 min = box.center - box.size * 0.5f, max = box.center + box.size * 0.5f;
+                float enter = float.NegativeInfinity, exit = float.PositiveInfinity;
+                if (!Slab(o.x, d.x, min.x, max.x, ref enter, ref exit) || !Slab(o.y, d.y, min.y, max.y, ref enter, ref exit)
+                    || !Slab(o.z, d.z, min.z, max.z, ref enter, ref exit) || enter < 0)
+                {
+                    continue;
+                }
+                Vector3 point = box.transform.TransformPoint(o + d * enter);
+                float distance = Vector3.Distance(origin, point);
+                if (distance < nearest)
+                {
+                    nearest = distance;
+                    hit = true;
+                    hitInfo = new RaycastHit { collider = box, point = point };
+                }
+            }
+            return hit;
+        }
+
+        // Narrows the ray's span [enter, exit] to where it lies between min and max on one axis.
+        static bool Slab(float o, float d, float min, float max, ref float enter, ref float exit)
+        {
+            if (d == 0)
+            {
+                return o >= min && o <= max;
+            }
+            float a = (min - o) / d, b = (max - o) / d;
+            enter = Mathf.Max(enter, Mathf.Min(a, b));
+            exit = Mathf.Min(exit, Mathf.Max(a, b));
+            return enter <= exit;
         }
     }
 
