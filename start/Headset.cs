@@ -143,7 +143,8 @@ public static class Headset
             if (selectable != null) text.Append(selectable.interactable && selectable.enabled ? " [enabled]" : " [disabled]");
             ObjectData data = go.GetComponent<ImagePlane>()?.getObjData();
             if (data != null) text.Append(" " + data.id + " (" + data.name + ")" + Shows(data));
-            if (go.transform.localEulerAngles != Vector3.zero) text.Append(" rotation " + go.transform.localEulerAngles);
+            Vector3 angles = go.transform.localEulerAngles;
+            if (angles != Vector3.zero) text.Append(" rotation " + angles);
             text.AppendLine();
         }
         return text.ToString();

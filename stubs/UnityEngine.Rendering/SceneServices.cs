@@ -54,7 +54,6 @@ namespace UnityEngine
         {
             hitInfo = default(RaycastHit);
             float nearest = maxDistance;
-            bool hit = false;
             foreach (BoxCollider box in Object.FindObjectsOfType<BoxCollider>())
             {
                 if (!box.enabled)
@@ -76,11 +75,10 @@ namespace UnityEngine
                 if (distance < nearest)
                 {
                     nearest = distance;
-                    hit = true;
                     hitInfo = new RaycastHit { collider = box, point = point };
                 }
             }
-            return hit;
+            return hitInfo.collider != null;
         }
 
         // Narrows the ray's span [enter, exit] to where it lies between min and max on one axis.
