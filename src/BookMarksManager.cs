@@ -15,8 +15,7 @@ public class BookMarksManager
     public BookMarksManager(string filePath)
     {
         this.filePath = filePath;
-        // Loading in the constructor means bookMarksDict is set unless the file deserialises to
-        // null.
+        // Loading in the constructor means bookMarksDict is always set.
         LoadBookMarks(filePath);
     }
 
@@ -87,9 +86,8 @@ public class BookMarksManager
 
         if (File.Exists(bookmarkFilePathFull))
         {
-            // If the file holds null JSON, the dictionary stays null and the other methods treat
-            // it as empty.
-            bookMarksDict = ObjectSerializer.LoadObject<Dictionary<string, BookMarkScenarioDataSharable>>(bookmarkFilePathFull);
+            // If the file holds null JSON, the dictionary starts empty.
+            bookMarksDict = ObjectSerializer.LoadObject<Dictionary<string, BookMarkScenarioDataSharable>>(bookmarkFilePathFull) ?? new Dictionary<string, BookMarkScenarioDataSharable>();
         }
         else
         {

@@ -42,8 +42,9 @@ public class ImageSkybox : BaseSkyBox
                 AsyncUtil.setTimeout(2000, ()=>{refProbe.RenderProbe();});
             });
         }
-        // Waits for the read callback to assign the texture before timing starts.
-        while(tex==null){
+        // Waits for the read callback to assign the texture before timing starts; a missing image
+        // file is never read, so timing starts without it.
+        while(tex==null && File.Exists(Iris.GetCurrentScene().getImageFullPath())){
             yield return null;
         }
         // Scene duration is in milliseconds while Update adds seconds, so 5000 becomes 5.0.
@@ -65,8 +66,8 @@ public class ImageSkybox : BaseSkyBox
             // Stopping here keeps this branch from firing again, so the done event is raised once
             // per play.
             Play(false);
-            timeUpdateHandler(time);
-            onDoneHandler();
+            timeUpdateHandler?.Invoke(time);
+            onDoneHandler?.Invoke();
         }
 
         if(timeUpdateHandler!=null && isPlaying){

@@ -129,6 +129,7 @@ public class IntermediateSceneLoader : MonoBehaviour {
                     } catch(Exception e) {
                         // A failed start turns reporting off but still loads the scene.
                         scenario_data.xapi = false;
+                        Iris.DisableXapiReporting();
                         Debug.LogException(e);
                     }
 
@@ -206,8 +207,11 @@ public class IntermediateSceneLoader : MonoBehaviour {
                     }
                     bookmarkHandled = true;
                 }, async () => {
-                    await Iris.xAPILrs.bookmarksHandler.DeleteBookmark(Iris.scenarioData.xAPIActID, Iris.xAPIActor);
-                    bookmarkHandled = true;
+                    try {
+                        await Iris.xAPILrs.bookmarksHandler.DeleteBookmark(Iris.scenarioData.xAPIActID, Iris.xAPIActor);
+                    } finally {
+                        bookmarkHandled = true;
+                    }
                 },"Would you like to resume where you left off?", "Yes","No");
 
                 // The dialog returns at once, so this polls every 100 ms until either button's

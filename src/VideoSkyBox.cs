@@ -98,9 +98,12 @@ public class VideoSkyBox : BaseSkyBox {
     public override void Jump(float time) {
         Debug.Log("Jump");
         isSeeking = true;
-        videoPlayer.seekCompleted += delegate (VideoPlayer source) {
+        VideoPlayer.EventHandler onSeekCompleted = null;
+        onSeekCompleted = delegate (VideoPlayer source) {
             isSeeking = false;
+            source.seekCompleted -= onSeekCompleted;
         };
+        videoPlayer.seekCompleted += onSeekCompleted;
         videoPlayer.time = time;
     }
 

@@ -49,12 +49,41 @@ public class HelperTests
                 Assert.Equal("s2", Done(app, lrs.GetBookmarkData(activity, agent)).lastSceneId);
                 Done(app, lrs.DeleteBookmark(activity, agent));
                 Assert.Null(Done(app, lrs.GetBookmarkData(activity, agent)));
+                string tagged = activity + "?part=1&step=2#intro";
+                Done(app, lrs.SaveBookmark(tagged, agent, mark));
+                Assert.Null(Done(app, lrs.GetBookmarkData(activity + "?part=1&step=3#intro", agent)));
+                Assert.Equal("s2", Done(app, lrs.GetBookmarkData(tagged, agent)).lastSceneId);
             }
             using (var wrong = new XAPIBookmarksHandler(url, Basic("lrs-user:nope")))
             {
                 Assert.Throws<HttpRequestException>(() => Done(app, wrong.SaveBookmark(activity, agent, mark)));
                 Assert.Null(Done(app, wrong.GetBookmarkData(activity, agent)));
             }
+        }
+    }
+
+    [Fact]
+    public void ImageSceneWithoutItsImageFilePlaysAndEndsUnheardDuringALink()
+    {
+        using (var app = new App(null))
+        {
+            string zip = Path.Combine(Application.streamingAssetsPath, "CVRLocalData", "scenario.zip");
+            using (var archive = System.IO.Compression.ZipFile.Open(zip, System.IO.Compression.ZipArchiveMode.Update))
+            {
+                archive.GetEntry("scene1.jpg").Delete();
+            }
+            Host.LoadScene(World.BUNDLED_ENTRY);
+            app.Until(() => UnityEngine.Object.FindObjectOfType<ImageSkybox>()?.IsPlaying() == true, 20, "the scene without its image");
+
+            string fault = null;
+            Action<string> log = line => { if (line.Contains("ImageSkybox.Update")) fault = line; };
+            Host.Logged += log;
+            var first = UnityEngine.Object.FindObjectOfType<ImageSkybox>();
+            app.Do("click To the loading dock");
+            first.Jump(60);
+            app.Until(() => first == null, 10, "the first sphere to fade");
+            Host.Logged -= log;
+            Assert.Null(fault);
         }
     }
 

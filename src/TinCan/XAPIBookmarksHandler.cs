@@ -45,7 +45,7 @@ namespace TinCan {
             // resource takes.
             string encodedAgentStr = WebUtility.UrlEncode(JsonConvert.SerializeObject(agent));
             string url = String.Format(this.baseUrl + "activities/state?activityId={0}&stateId={1}&agent={2}",
-			                   activityId, stateId, encodedAgentStr);
+			                   WebUtility.UrlEncode(activityId), stateId, encodedAgentStr);
             var request = new HttpRequestMessage(HttpMethod.Post, url);
             request.Headers.Add("Authorization", this.auth);
             // Every request carries the xAPI version header.
@@ -66,7 +66,7 @@ namespace TinCan {
        
             string encodedAgentStr = WebUtility.UrlEncode(JsonConvert.SerializeObject(agent));
             string url = String.Format(this.baseUrl + "activities/state?activityId={0}&agent={1}&stateId={2}",
-		                   activityId, encodedAgentStr, stateId);
+		                   WebUtility.UrlEncode(activityId), encodedAgentStr, stateId);
 
             try {
                 var request2 = new HttpRequestMessage(HttpMethod.Get, url);
@@ -90,7 +90,7 @@ namespace TinCan {
             string stateId = "bookmark"; 
             string encodedAgentStr = WebUtility.UrlEncode(JsonConvert.SerializeObject(agent));
             string url = String.Format(this.baseUrl + "activities/state?activityId={0}&stateId={1}&agent={2}",
-			                   activityId, stateId, encodedAgentStr);
+			                   WebUtility.UrlEncode(activityId), stateId, encodedAgentStr);
             var request = new HttpRequestMessage(HttpMethod.Delete, url);
             request.Headers.Add("Authorization", this.auth);
             request.Headers.Add("X-Experience-API-Version", TCAPIVersion.latest().ToString());
