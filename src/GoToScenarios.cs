@@ -38,12 +38,14 @@ public class GoToScenarios : MonoBehaviour
         if (request.result != UnityWebRequest.Result.Success) 
         {
             Debug.LogError($"Failed to download zip file from {downloadUrl}: {request.error}");
+            request.Dispose();
             yield break;
         }
         // Save the downloaded file to the persistent data directory
         string zipFilePath = Path.Combine(persistentDataPath, zipFileName);
         // Overwrites any previous zip at this path.
         File.WriteAllBytes(zipFilePath, request.downloadHandler.data);
+        request.Dispose();
         // Define the target directory for extraction
         string targetDir = Path.Combine(Application.persistentDataPath, extractToFolder);
         // Ensure the target directory exists

@@ -137,6 +137,7 @@ public class ScenarioPage : MonoBehaviour
             if (uwr != null)
             {
                 uwr.Abort();
+                uwr.Dispose();
             }
             if (unzipCoroutine != null)
             {
@@ -145,11 +146,12 @@ public class ScenarioPage : MonoBehaviour
             }
             if (unzipThread != null)
             {
-                // An interrupted unzip can leave a partial folder, so that folder is deleted. The
-                // delete only runs when the folder already exists.
-                unzipThread.Abort();
+                // The native unzip cannot be interrupted, so it is waited for; then its folder is
+                // deleted. The delete only runs when the folder already exists.
+                unzipThread.Join();
                 DeleteLocalScenario();
             }
+            DeleteLocalZip();
 
             UpdateUI();
         }
@@ -256,9 +258,12 @@ public class ScenarioPage : MonoBehaviour
     {
         UnzipThreadParams up = (UnzipThreadParams)zp;
         // The unzip runs on a plain managed thread. That thread must be attached to the Java VM
-        // before any call through AndroidJavaClass from it.
+        // before any call through AndroidJavaClass from it. The thread releases the Java class
+        // itself, as a coroutine stopped by CancelDownload never leaves its using block.
         AndroidJNI.AttachCurrentThread();
         up.zipper.CallStatic("unzip", up.localPath, up.filename);
+        up.Dispose();
+        AndroidJNI.DetachCurrentThread();
     }
 
     IEnumerator UnzipScenario()
@@ -349,10 +354,12 @@ public class ScenarioPage : MonoBehaviour
         string error = uwr.error;
         // The field is cleared so that a later CancelDownload does not call Abort on a finished
         // request.
+        uwr.Dispose();
         uwr = null;
         if (notCanceled)
         {
             Debug.LogError(error);
+            CancelDownload();
         }
         else
         {

@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -68,13 +70,13 @@ public class DownloadTests
     }
 
     /// <summary>Signs in and opens scenario 1's page, its zip served by a SlowFile (the local list holds the scenario with that URL).</summary>
-    static SlowFile OpenPage(App app)
+    static SlowFile OpenPage(App app, string url = null)
     {
         app.SignIn("learner@example.com", "learner123");
         var slow = new SlowFile(new WebClient().DownloadData(app.Server.Url + "/files/scenarios/1.zip"));
         Services.LocalScenariosManager.Add(new Models.Scenario
         {
-            id = 1, name = "Fire Safety Walkthrough", downloadUrl = slow.Url, lastPublish = "2026-01-02T03:04:05Z"
+            id = 1, name = "Fire Safety Walkthrough", downloadUrl = url ?? slow.Url, lastPublish = "2026-01-02T03:04:05Z"
         });
         Services.Scenes.Load("ScenarioScene", "id", "1");
         app.Until(() => Visible("ActionButton/Text") && Action == "Download", 15, "the scenario page");
@@ -125,12 +127,58 @@ public class DownloadTests
             Assert.False(Directory.Exists(Folder));
             Assert.Equal("Download", Action);
 
+            com.solravik.zipper.entryDelay = 100;
             app.Do("click ActionButton");
             app.Until(() => App.TextOf("ProgressText") == "Extracting...", 10, "the extraction");
             app.Do("click CancelButton");
-            Host.RunSeconds(1);
+            Host.RunSeconds(2);
+            com.solravik.zipper.entryDelay = 0;
             Assert.False(Directory.Exists(Folder));
             Assert.Equal("Download", Action);
+        }
+    }
+
+    [Fact]
+    public void FailedDownloadOffersTheDownloadAgainAndTheNextPressDownloads()
+    {
+        using (var app = new App())
+        using (OpenPage(app, app.Server.Url + "/files/scenarios/99.zip"))
+        {
+            app.Do("click ActionButton");
+            app.Until(() => !Visible("Progress"), 10, "the failed download to end");
+            Assert.Equal("Download", Action);
+            Assert.True(GameObject.Find("ActionButton").GetComponent<Button>().interactable);
+            app.Do("click ActionButton", "wait 1");
+            Assert.True(Visible("ScenarioPage"));
+            Assert.Equal("Download", Action);
+        }
+    }
+
+    [Fact]
+    public void ZipExtractorExtractsTheBundledZipAndReportsAFailedSecondExtraction()
+    {
+        using (var app = new App(null))
+        {
+            var lines = new List<string>();
+            Action<string> log = lines.Add;
+            Host.Logged += log;
+            try
+            {
+                var zip = new GameObject("Zip").AddComponent<ZipExtractor>();
+                for (int run = 1; run <= 2; run++)
+                {
+                    zip.StartCoroutine((IEnumerator)typeof(ZipExtractor).GetMethod("DownloadZipFile", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(zip, new object[] { "localScenarioZip.zip", "localScenarioExtract" }));
+                    app.Until(() => lines.FindAll(l => l.Contains("extract")).Count == run, 10, "extraction run " + run);
+                }
+                Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "localScenarioExtract", "scenario.json")));
+                Assert.Contains("extracted to", lines.Find(l => l.Contains("extract")));
+                Assert.StartsWith("Error: Failed to extract", lines.FindLast(l => l.Contains("extract")));
+            }
+            finally
+            {
+                Host.Logged -= log;
+            }
         }
     }
 }

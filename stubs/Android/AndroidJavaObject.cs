@@ -91,6 +91,11 @@ namespace UnityEngine
         {
             return 0;
         }
+
+        public static int DetachCurrentThread()
+        {
+            return 0;
+        }
     }
 
     public static class AndroidJNIHelper

@@ -41,13 +41,24 @@ namespace com.solravik
 {
     public static class zipper
     {
-        // Extracts every entry under destDir, overwriting files that exist.
+        // Stand-in only: a busy pause before each entry (ms), as on a slow device.
+        public static int entryDelay;
+
+        // Native code: Thread.Abort does not stop it. It runs in a finally block, where an abort waits for its end.
         public static void unzip(string zipPath, string destDir)
+        {
+            try { } finally { Unzip(zipPath, destDir); }
+        }
+
+        // Extracts every entry under destDir, overwriting files that exist.
+        static void Unzip(string zipPath, string destDir)
         {
             using (var archive = ZipFile.OpenRead(zipPath))
             {
                 foreach (var entry in archive.Entries)
                 {
+                    var pause = System.Diagnostics.Stopwatch.StartNew();
+                    while (pause.ElapsedMilliseconds < entryDelay) { }
                     string target = Path.Combine(destDir, entry.FullName);
                     if (entry.FullName.EndsWith("/"))
                     {

@@ -114,9 +114,10 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Destroys every object (kept ones too), stops coroutines, resets time and frame count, clears Quit.</summary>
+        /// <summary>Destroys every object (kept ones too), stops coroutines, resets time and frame count, clears Quit; the calling thread becomes the main thread.</summary>
         public static void Reset()
         {
+            LoopContext.loopThread = Thread.CurrentThread;
             SynchronizationContext previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(LoopContext.Instance);
             try

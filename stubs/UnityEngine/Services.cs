@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine (static services: Time, Application, Debug, Input, Resources): plain replacement so the project's code runs outside Unity.
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -39,10 +41,30 @@ namespace UnityEngine
             return p;
         }
 
-        /// <summary>Settable by the start and the tests; the folder is created when set.</summary>
-        public static string persistentDataPath { get { return persistent; } set { Directory.CreateDirectory(value); persistent = value; } }
+        /// <summary>Settable by the start and the tests; the folder is created when set. As in Unity, reading
+        /// persistentDataPath off the main thread, or streamingAssetsPath in a MonoBehaviour constructor, throws.</summary>
+        public static string persistentDataPath { get { MainThreadOnly("persistentDataPath"); return persistent; } set { Directory.CreateDirectory(value); persistent = value; } }
         public static string temporaryCachePath { get { return cache; } set { Directory.CreateDirectory(value); cache = value; } }
-        public static string streamingAssetsPath { get { return streaming; } set { streaming = value; } }
+        public static string streamingAssetsPath { get { NotInConstructor("streamingAssetsPath"); return streaming; } set { streaming = value; } }
+
+        static void MainThreadOnly(string name)
+        {
+            if (LoopContext.loopThread != null && Thread.CurrentThread != LoopContext.loopThread)
+            {
+                throw new UnityException("get_" + name + " can only be called from the main thread.");
+            }
+        }
+
+        static void NotInConstructor(string name)
+        {
+            foreach (StackFrame frame in new StackTrace().GetFrames())
+            {
+                if (frame.GetMethod().IsConstructor && typeof(MonoBehaviour).IsAssignableFrom(frame.GetMethod().DeclaringType))
+                {
+                    throw new UnityException("get_" + name + " is not allowed to be called from a MonoBehaviour constructor (or instance field initializer), call it in Awake or Start instead.");
+                }
+            }
+        }
 
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isEditor { get { return false; } }
@@ -53,6 +75,11 @@ namespace UnityEngine
 
         /// <summary>Ends the loop: Host.RunFrames and friends return.</summary>
         public static void Quit() { Host.QuitRequested = true; }
+    }
+
+    public class UnityException : Exception
+    {
+        public UnityException(string message) : base(message) { }
     }
 
     /// <summary>Each call prints one line to standard out and raises Host.Logged.</summary>
