@@ -127,7 +127,7 @@ public static class CanvasPlugin
         }))
         {
             drawThread.Start(dp);
-            while (drawThread.ThreadState == ThreadState.Running)
+            while (drawThread.IsAlive)
             {
                 yield return new WaitForSeconds(1/30.0f);
             }

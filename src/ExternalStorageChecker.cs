@@ -26,6 +26,9 @@ public class ExternalStorageChecker
                 AndroidJavaObject activity = overrideClass.GetStatic<AndroidJavaObject>("currentActivity");
                 AndroidJavaObject foregroundHelperObject = new AndroidJavaObject(FG_CLASS_NAME, new object[] { });
                 bool isManager = foregroundHelperObject.CallStatic<bool>("isExternalStorageManager");
+                foregroundHelperObject.Dispose();
+                activity.Dispose();
+                overrideClass.Dispose();
 
                 Debug.Log("Is External Storage Manager: " + isManager);
                 return isManager;

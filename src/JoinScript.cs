@@ -49,17 +49,21 @@ public class JoinScript : MonoBehaviour
     {
 
         // The keyboard is shown here, one frame after SelectHandler asks for it. Init runs again
-        // before each show. Nothing shown sets the state back to Hide, so later selects are
-        // ignored.
-        if (keyboardState.Equals(KeyboardState.Process))
+        // before each show. Once the keyboard is closed the state goes back to Hide, so the next
+        // select shows it again.
+        if (keyboard && keyboardState.Equals(KeyboardState.Process))
         {
 
             keyboard.Init();
             keyboard.gameObject.SetActive(true);
             keyboardState = KeyboardState.Shown;
         }
+        else if (keyboardState.Equals(KeyboardState.Shown) && !keyboard.gameObject.activeSelf)
+        {
+            keyboardState = KeyboardState.Hide;
+        }
 
-        if (OVRInput.Get(OVRInput.Button.Back))
+        if (OVRInput.GetDown(OVRInput.Button.Back))
         {
             BackToLogin();
         }
@@ -107,8 +111,9 @@ public class JoinScript : MonoBehaviour
                 })
                 .Catch(err => {
 
-                    // Only a 400 response sets a hint for the user, read as the email being taken.
-                    // Other failures are only logged and leave the error text as it was.
+                    // A 400 response sets a hint for the user, read as the email being taken.
+                    // Other failures show a general error.
+                    error.text = "Something went wrong. Please try again.";
                     RequestException httpError = err as RequestException;
                     if (httpError != null)
                     {
@@ -134,7 +139,8 @@ public class JoinScript : MonoBehaviour
         joinSettings.GetLastField().gameObject.SetActive(false);
         error.gameObject.SetActive(false);
         successText.gameObject.SetActive(true);
-        keyboard.gameObject.SetActive(false); // In case user forgot to shut down manually
+        if (keyboard)
+            keyboard.gameObject.SetActive(false); // In case user forgot to shut down manually
         // These buttons are found by absolute path under the root JoinCanvas, so renaming or
         // moving them breaks this lookup.
         GameObject.Find("/JoinCanvas/JoinButton").SetActive(false);

@@ -87,13 +87,17 @@ public class Login : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Process lasts one frame. Update inits and shows the keyboard, then moves to Shown, so
-        // repeated selects don't re-init it.
-        if (keyboardState.Equals(KeyboardState.Process))
+        // With a keyboard, Process lasts one frame. Update inits and shows the keyboard, then moves
+        // to Shown, so repeated selects don't re-init it until the keyboard is closed.
+        if (keyboard && keyboardState.Equals(KeyboardState.Process))
         {
             keyboard.Init();
              keyboard.gameObject.SetActive(true);
             keyboardState = KeyboardState.Shown;
+        }
+        else if (keyboardState.Equals(KeyboardState.Shown) && !keyboard.gameObject.activeSelf)
+        {
+            keyboardState = KeyboardState.Hide;
         }
     }
 
@@ -373,7 +377,8 @@ public class Login : MonoBehaviour
     }
 
     /// <summary>
-    /// Hide goes to Process in SelectHandler, then to Shown in Update. Only Start sets Hide.
+    /// Hide goes to Process in SelectHandler, then to Shown in Update. Start sets Hide, and
+    /// Update sets it again once the keyboard is closed.
     /// </summary>
     enum KeyboardState
     {

@@ -91,17 +91,18 @@ public class OnItemEvent : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
     {
         thumbnail.color = Color.gray;
         // The scale is captured on every enter so that exit restores the pre-hover size. For
-        // example, a scale of (1, 1, 1) becomes (1.03, 1.06, 1) while hovered.
-        orgScale = button.transform.localScale;
+        // example, a scale of (1, 1, 1) becomes (1.03, 1.06, 1) while hovered. Without a button
+        // this object scales.
+        orgScale = (button ? button.transform : transform).localScale;
         var newScale = new Vector3(orgScale.x + xOffset, orgScale.y + yOffset, orgScale.z);
-        button.transform.localScale = newScale;
+        (button ? button.transform : transform).localScale = newScale;
         
     }
 
     private void OnHoverExit()
     {
         thumbnail.color = Color.white;
-        button.transform.localScale = orgScale;
+        (button ? button.transform : transform).localScale = orgScale;
     }
 
     public void OnPointerClick(PointerEventData eventData)

@@ -61,7 +61,7 @@ public class SSOScript : MonoBehaviour {
     public void SelectHandler() {
         startTime = Time.time;
 
-        // Only Hide moves to Process. Once the keyboard is Shown, later selects neither
+        // Only Hide moves to Process. While the keyboard is Shown, later selects neither
         // re-initialise nor re-show it.
         if (keyboardState.Equals(KeyboardState.Hide)) {
             keyboardState = KeyboardState.Process;
@@ -71,16 +71,18 @@ public class SSOScript : MonoBehaviour {
     // Update is called once per frame
     void Update()
     {
-        if (OVRInput.Get(OVRInput.Button.Back, OVRInput.Controller.Active)) {
+        if (OVRInput.GetDown(OVRInput.Button.Back, OVRInput.Controller.Active)) {
             BackToLogin();
         }
 
         // Process is consumed here on the next frame, which initialises and activates the keyboard
-        // once.
-        if (keyboardState.Equals(KeyboardState.Process)) {
+        // once. Once the keyboard is closed the state goes back to Hide.
+        if (keyboard && keyboardState.Equals(KeyboardState.Process)) {
             keyboard.Init();
             keyboard.gameObject.SetActive(true);
             keyboardState = KeyboardState.Shown;
+        } else if (keyboardState.Equals(KeyboardState.Shown) && !keyboard.gameObject.activeSelf) {
+            keyboardState = KeyboardState.Hide;
         }
     }
 

@@ -12,8 +12,10 @@ public class SceneFadeTransition : MonoBehaviour
     void Update() {
         if (fadeOutTween != null)
         {
+            // Read before the Update, so the frame that ends the tween writes its final alpha.
+            bool running = fadeOutTween.State == TinyTween.TweenState.Running;
             fadeOutTween.Update(Time.deltaTime);
-            if (fadeOutTween.State == TinyTween.TweenState.Running)
+            if (running)
             {
                 var curr = GetComponent<UnityEngine.UI.Image>().color;
                 var ne = new Color(curr.r, curr.g, curr.b, fadeOutTween.CurrentValue);
@@ -23,8 +25,9 @@ public class SceneFadeTransition : MonoBehaviour
 
         if (fadeInTween != null)
         {
+            bool running = fadeInTween.State == TinyTween.TweenState.Running;
             fadeInTween.Update(Time.deltaTime);
-            if (fadeInTween.State == TinyTween.TweenState.Running)
+            if (running)
             {
                 var curr = GetComponent<UnityEngine.UI.Image>().color;
                 var ne = new Color(curr.r, curr.g, curr.b, fadeInTween.CurrentValue);

@@ -27,16 +27,18 @@ public class ScrollCarousel : MonoBehaviour
     {
         for (int index = 0; index < shiftTweens.Length; ++index)
         {
+            // Read before the Update, so the frame that ends the tween writes its end value.
+            bool running = shiftTweens[index].State == TinyTween.TweenState.Running;
             shiftTweens[index].Update(Time.deltaTime);
 
-            if(shiftTweens[index].State == TinyTween.TweenState.Running)
+            if(running)
             {
                 dots[index].transform.localPosition = shiftTweens[index].CurrentValue;
             }
 
             // initialRun sizes and tints the dots once on the first frame, before any tween has
             // run.
-            if (shiftTweens[index].State == TinyTween.TweenState.Running || initialRun)
+            if (running || initialRun)
             {
 
                 // Scale shrinks linearly with distance from centre: x=0 gives 1.2, x=25 gives

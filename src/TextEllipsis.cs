@@ -25,8 +25,12 @@ public class TextEllipsis : Text
             // to determine if the ellipsis needs to be added.
             int removeChars = updatedText.EndsWith("...") ? 4 : 1;
             // Each overflowing pass drops one visible character and re-adds "...". For example,
-            // "Hello world" gives "Hello worl...", then "Hello wor...".
-            updatedText = text.Substring(0, updatedText.Length - removeChars) + "...";
+            // "Hello world" gives "Hello worl...", then "Hello wor...". Empty text and a bare "..."
+            // stay as they are.
+            if (updatedText.Length >= removeChars)
+            {
+                updatedText = text.Substring(0, updatedText.Length - removeChars) + "...";
+            }
         }
 
         // base call

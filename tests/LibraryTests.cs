@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using com.galravio.androidplugins.fghelper;
 using com.galravio.androidplugins.storagechecker;
 using SerializedObjectTest;
@@ -87,6 +88,31 @@ public class LibraryTests
         finally
         {
             activity.finished = false;
+        }
+    }
+
+    [Fact]
+    public void CanvasCardComesBackWhenTheDrawingThreadWaitsOnTheLog()
+    {
+        var loop = Thread.CurrentThread;
+        Action<string> slowLog = line => { if (Thread.CurrentThread != loop) Thread.Sleep(300); };
+        using (new App(null))
+        {
+            new GameObject("AsyncUtil").AddComponent<AsyncUtil>();
+            Host.Logged += slowLog;
+            try
+            {
+                string json = null;
+                byte[] image = null;
+                CanvasPlugin.drawText("{\"txt\":\"Hi\"}", (j, b) => { json = j; image = b; });
+                Assert.True(Host.RunUntil(() => json != null, 5));
+                Assert.Contains("\"width\"", json);
+                Assert.NotNull(image);
+            }
+            finally
+            {
+                Host.Logged -= slowLog;
+            }
         }
     }
 

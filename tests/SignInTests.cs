@@ -211,6 +211,37 @@ public class SignInTests
     }
 
     [Fact]
+    public void ClosedKeyboardReopensOnTheNextFieldAndAMissingOneThrowsNothing()
+    {
+        using (var app = new App("JoinScene"))
+        {
+            var keyboard = Object.FindObjectOfType<JoinScript>().keyboard;
+            app.Do("click EmailBlock", "wait 0.1");
+            keyboard.gameObject.SetActive(false);   // the user closes it
+            app.Do("wait 0.1", "click FirstNameBlock", "wait 0.1");
+            Assert.True(keyboard.gameObject.activeSelf);
+            app.Type("Nia");
+            Assert.Equal("Nia", App.TextOf("FirstNameBlock"));
+
+            int faults = 0;
+            System.Action<string> count = line => { if (line.Contains("NullReferenceException")) faults++; };
+            Host.Logged += count;
+            try
+            {
+                Host.LoadScene("LoginScene");
+                Host.RunFrames(1);
+                Object.FindObjectOfType<Login>().keyboard = null;   // the keyboard is optional
+                app.Do("wait 0.1", "click EmailBlock", "wait 0.5");
+                Assert.Equal(0, faults);
+            }
+            finally
+            {
+                Host.Logged -= count;
+            }
+        }
+    }
+
+    [Fact]
     public void LoginLeadsToJoinSSOAndForgotAndBack()
     {
         using (var app = new App())

@@ -51,13 +51,15 @@ public class WidgetTests
             float[] expected = { -75, -50, -25, 0, 25 };
             for (int i = 0; i < 5; i++)
             {
-                Assert.InRange(carousel.dots[i].transform.localPosition.x, expected[i] - 1, expected[i] + 1);
+                Assert.Equal(expected[i], carousel.dots[i].transform.localPosition.x);
             }
             Assert.Equal(Color.blue, carousel.dots[3].colors.disabledColor);
+            Assert.Equal(1.2f, carousel.dots[3].transform.localScale.x);
 
             carousel.Next(false);
             Host.RunSeconds(1);
-            Assert.InRange(carousel.dots[0].transform.localPosition.x, 74, 76);
+            Assert.Equal(75f, carousel.dots[0].transform.localPosition.x);
+            Assert.Equal(-75f, carousel.dots[1].transform.localPosition.x);
         }
     }
 
@@ -224,12 +226,38 @@ public class WidgetTests
             Host.RunSeconds(0.3f);
             Assert.Equal(0, first);
             Assert.Equal(1, second);
-            Assert.True(image.color.a > 0.99f);
+            Assert.Equal(1f, image.color.a);
 
             fade.fadeIn();
             Host.RunSeconds(0.75f);
-            Assert.True(image.color.a < 0.01f);
+            Assert.Equal(0f, image.color.a);
             Assert.Equal(1, second);
+        }
+    }
+
+    class ShortText : TextEllipsis
+    {
+        public override float preferredHeight { get { return 20f; } }   // one line
+        public void Rebuild() { OnPopulateMesh(new VertexHelper()); }
+    }
+
+    [Fact]
+    public void EllipsisTrimsTextThatDoesNotFitDownToTheDotsAndLeavesEmptyTextEmpty()
+    {
+        using (Open())
+        {
+            var label = Go("Label").AddComponent<RectTransform>().gameObject.AddComponent<ShortText>();
+            label.rectTransform.sizeDelta = new Vector2(100, 0);   // a collapsed layout
+            foreach (string start in new[] { "Hi!", "" })
+            {
+                label.text = start;
+                for (int pass = 0; pass < 5; pass++)
+                {
+                    label.Rebuild();
+                    Host.RunFrames(1);
+                }
+                Assert.Equal(start == "" ? "" : "...", label.text);
+            }
         }
     }
 

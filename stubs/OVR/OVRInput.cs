@@ -44,6 +44,12 @@ public static class OVRInput
         }
     }
 
+    // A press lasts one frame, so it went down on the frame it reads true.
+    public static bool GetDown(Button virtualMask, Controller controllerMask = Controller.Active)
+    {
+        return Get(virtualMask, controllerMask);
+    }
+
     // Raw buttons are never pressed.
     public static bool Get(RawButton rawMask, Controller controllerMask = Controller.Active)
     {
