@@ -18,7 +18,6 @@ public class RuleTests
     /// <summary>Loads the scenario through Iris.Load; no frames run, so the first scene's fade never ends.</summary>
     static void Load(App app, string scenes, string project = "'isscored':true,'passinggrade':60")
     {
-        // A file per load: Iris.LoadJSON leaves its reader open, so the same path cannot be written again.
         string path = Path.Combine(app.Dir, Path.GetRandomFileName());
         File.WriteAllText(path, J("{'projectdata':{" + project + ",'variables':[" + Vars + "]},'scenes':[" + scenes + "]}"));
         var fade = new GameObject("FadeTransition");
@@ -75,8 +74,8 @@ public class RuleTests
             Iris.ddState["crate"] = "shelf";
             Assert.True(Passes(C("dropped", "shelf"), thisObj: "crate"));
             Assert.False(Passes(C("dropped", "shelf"), thisObj: "box"));
-            Assert.False(Passes(C("notdropped", "crate")));
-            Assert.True(Passes(C("notdropped", "box")));
+            Assert.False(Passes(C("notdropped", "shelf"), thisObj: "crate"));
+            Assert.True(Passes(C("notdropped", "shelf"), thisObj: "box"));
             Assert.True(Passes(C("containsobj", "shelf", obj2: "crate")));
             Assert.False(Passes(C("containsobj", "table", obj2: "crate")));
         }
@@ -147,6 +146,12 @@ public class RuleTests
             Assert.Equal("2", Calc("2.5", "round", ""));
             Assert.Equal("4", Calc("3.5", "round", ""));
             Assert.Equal("5 left of 70", Calc("x", "set", "%count% left of %limit%"));
+
+            var v = new VariableData("8", "v", "2", "%v%");
+            v.AddValue("%count%");
+            Assert.Equal("7", v.value);
+            v.SubtractValue("%count%");
+            Assert.Equal("2", v.value);
         }
     }
 
@@ -204,7 +209,7 @@ public class RuleTests
     {
         string json = J("{'projectdata':{'xapiendpoint':'http://lrs/','variables':[{'id':'1','name':'count','value':'5'}]},'scenes':["
             + "{'id':'s1','objects':[{'id':'g','type':'group','actions':[],'objects':[{'id':'c','type':'hotspot','actions':[]}]},"
-            + "{'id':'h','type':'hotspot','bTrans':true,'rotation':{'x':3.14159265,'y':1.57079633,'z':0},"
+            + "{'id':'h','type':'hotspot','bTrans':true,'actionsHide':[{'action':'hide','target':'c'}],'rotation':{'x':3.14159265,'y':1.57079633,'z':0},"
             + "'actions':[{'action':'show','target':'c','timeout':2000,'bOr':true,'conditions':[{'condition':'visited','object':'s1'}]}]},"
             + "{'id':'f','type':'image','fixed':true,'opacity':0.5,'rotation':1.57079633,'actions':[]},"
             + "{'id':'q','type':'question','txt':'Q?','correctchoice':1,'actions':[[{'action':'addscore','target':'5'}],[]]}],"
@@ -226,6 +231,7 @@ public class RuleTests
         Assert.Equal(180f, h.rotation.x, 2);
         Assert.Equal(-90f, h.rotation.y, 2);
         Assert.Equal(-90f, f.rotation.z, 2);
+        Assert.Equal((TalnoFen.Action.HIDE, "c"), (h.actionsHide[0].action, h.actionsHide[0].target));
 
         ActionData show = h.actions[0], add = q.questionChoiceActions[0][0];
         Assert.Equal((2000, true, Condition.VISITED, "s1"), (show.timeout, show.bOr, show.conditions[0].condition, show.conditions[0].objectid));
@@ -235,6 +241,28 @@ public class RuleTests
         Assert.Equal((1, -1, "question-card-lettered"), (q.correctchoice, h.correctchoice, q.appearance.name));
 
         Assert.Throws<ArgumentException>(() => new ScenarioData(JSON.Parse(J("{'projectdata':{},'scenes':[{'id':'s1'},{'id':'s1'}]}"))));
+    }
+
+    [Fact]
+    public void EachSceneKeepsOnlyItsOwnDropZonesAndBackWhileASceneLoadsStillAsksToConfirm()
+    {
+        using (var app = new App(World.BUNDLED_ENTRY))
+        {
+            Func<string, bool> ready = id => Iris.currentScene?.id == id && Iris.mapRuntime.TryGetValue(id, out int f) && (f & Iris.FSHOWN) != 0;
+            app.Until(() => ready("s1"), 20, "the lobby");
+            app.Do("click To the loading dock");
+            app.Until(() => ready("s2"), 15, "the loading dock");
+            Assert.Empty(Iris.dropZones);
+            app.Do("click Back to the lobby");
+            app.Until(() => Iris.currentObjects["o_shelf"] is ImagePlane shelf && Iris.dropZones.Contains(shelf), 15, "the lobby again");
+            Assert.All(Iris.dropZones, zone => Assert.Same(Iris.currentObjects["o_shelf"], zone));
+
+            // Back pauses the scenario while the next scene's objects are still being made.
+            app.Do("click To the loading dock");
+            app.Until(() => Iris.currentScene.id == "s2" && GameObject.Find("ObjectRoot") != null && Iris.currentObjects.Count < 3, 15, "the dock loading");
+            app.Do("button Back");
+            app.Until(() => GameObject.Find("ConfirmDialog") != null, 5, "the confirm dialog");
+        }
     }
 
     [Fact]

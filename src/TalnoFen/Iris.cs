@@ -91,11 +91,11 @@ namespace TalnoFen
                 }
 
                 //  Get list of all media objects that are currently playing, we'll play them on resume
-                mediaToPause = GetCurrentSceneObjectFlatList().Where(obj => (currentObjects[obj.id] as IMedia).IsPlaying()).Select(obj => currentObjects[obj.id] as IMedia).ToList();
+                mediaToPause = GetCurrentSceneObjectFlatList().Where(obj => (currentObjects[obj.id] as IMedia)?.IsPlaying() == true).Select(obj => currentObjects[obj.id] as IMedia).ToList();
 
                 foreach (var media in mediaToPause)
                 {
-                    media.Stop();
+                    media.Pause();
                 }
                 change = true;
             }
@@ -209,7 +209,7 @@ namespace TalnoFen
         {
             ScenarioID = id;
             scenarioDir = Path.GetDirectoryName(jsonPath);
-            var jsontext = new StreamReader(jsonPath).ReadToEnd();
+            var jsontext = File.ReadAllText(jsonPath);
             scenarioData = new ScenarioData(JSON.Parse(jsontext));
         }
 
@@ -342,6 +342,8 @@ namespace TalnoFen
                     sceneInterface.DontDestroySphere();
                 }
                 currentObjects.Clear();
+                dropZones.Clear();
+                notDropZones.Clear();
                 //  Set the current scene references
                 setCurrSceneById(id);
                 
@@ -744,7 +746,7 @@ namespace TalnoFen
                 if (cond.condition == Condition.NOTDROPPED)
                 {
                     // thisObj is not on objectid, thisObj id is next to objectid id
-                    if (isDragItemOnAnyDropZone(cond.objectid))
+                    if (dropZoneContainsDragItem(thisObj, cond.objectid))
                     {
                         return false;
                     }

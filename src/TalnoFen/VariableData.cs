@@ -54,16 +54,17 @@ namespace TalnoFen
         /// </summary>
         public void AddValue(string valueToAdd)
         {
+            valueToAdd = Iris.GetVariableValue(valueToAdd);
             if (IsNumericValue(this.value) && IsNumericValue(valueToAdd))
             {
                 if (IsFloatValue(this.value) || IsFloatValue(valueToAdd))
                     this.value = "" + (float.Parse(this.value) + float.Parse(valueToAdd));
                 else
-                    this.value = "" + (int.Parse(this.value) + int.Parse(valueToAdd));
+                    this.value = "" + ((long)int.Parse(this.value) + int.Parse(valueToAdd));
             }
             else
             {
-                this.value += Iris.GetVariableValue(valueToAdd);
+                this.value += valueToAdd;
             }
 
         }
@@ -75,18 +76,18 @@ namespace TalnoFen
         /// </summary>
         public void SubtractValue(string valueToSub)
         {
+            valueToSub = Iris.GetVariableValue(valueToSub);
             if (IsNumericValue(this.value) && IsNumericValue(valueToSub))
             {
                 if (IsFloatValue(this.value) || IsFloatValue(valueToSub))
                     this.value = "" + (float.Parse(this.value) - float.Parse(valueToSub));
                 else
-                    this.value = "" + (int.Parse(this.value) - int.Parse(valueToSub));
+                    this.value = "" + ((long)int.Parse(this.value) - int.Parse(valueToSub));
             }
 
 
             else
             {
-                valueToSub = Iris.GetVariableValue(valueToSub);
                 if (this.value.EndsWith(valueToSub))
                 {
                     int index = this.value.LastIndexOf(valueToSub);
@@ -110,7 +111,7 @@ namespace TalnoFen
                 if (IsFloatValue(this.value) || IsFloatValue(valueToMult))
                     this.value = "" + (float.Parse(this.value) * float.Parse(valueToMult));
                 else
-                    this.value = "" + (int.Parse(this.value) * int.Parse(valueToMult));
+                    this.value = "" + ((long)int.Parse(this.value) * int.Parse(valueToMult));
             }
         }
 
@@ -160,9 +161,9 @@ namespace TalnoFen
 
         static bool IsFloatValue(string valueToCheck)
         {
-            // float.TryParse also accepts integer text such as "3", so this check is true for
-            // plain integers as well.
-            return valueToCheck == null ? false : float.TryParse(valueToCheck, out _);
+            // float.TryParse also accepts integer text such as "3", so plain integers are excluded
+            // here and take the exact integer path.
+            return valueToCheck == null ? false : float.TryParse(valueToCheck, out _) && !IsIntegerValue(valueToCheck);
         }
 
         public static bool IsNumericValue(string valueToCheck)

@@ -377,6 +377,15 @@ namespace TalnoFen {
                         actionsShow[i] = new ActionData(aActions[i]);
                     }
                 }
+                if (node["actionsHide"] != null)
+                {
+                    aActions = node["actionsHide"].AsArray;
+                    actionsHide = new ActionData[aActions.Count];
+                    for (int i = 0; i < aActions.Count; i++)
+                    {
+                        actionsHide[i] = new ActionData(aActions[i]);
+                    }
+                }
                 if (node["hoverin"] != null)
                 {
                     aActions = node["hoverin"].AsArray;
