@@ -115,7 +115,7 @@ public class ScenarioPage : MonoBehaviour
 
     void Update()
     {
-        if (OVRInput.Get(OVRInput.Button.Back, OVRInput.Controller.Active))
+        if (OVRInput.GetDown(OVRInput.Button.Back, OVRInput.Controller.Active))
         {
             BackButton();
         }
@@ -286,9 +286,9 @@ public class ScenarioPage : MonoBehaviour
             float nextHalver = 0.333f;
             progressText.text = "Extracting...";
             // This polls the thread from the coroutine so the main thread never blocks. When the
-            // thread leaves the Running state, the loop ends and the using block disposes the Java
+            // thread ends, the loop ends and the using block disposes the Java
             // class.
-            while (unzipThread.ThreadState == System.Threading.ThreadState.Running)
+            while (unzipThread.IsAlive)
             {
                 yield return new WaitForSeconds(0.1f);
                 if (progress.value>nextHalver)

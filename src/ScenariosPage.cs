@@ -312,8 +312,12 @@ public class ScenariosPage : MonoBehaviour
             keyboard.gameObject.SetActive(true);
             keyboardState = KeyboardState.Shown;
         }
+        else if (keyboardState.Equals(KeyboardState.Shown) && !keyboard.gameObject.activeSelf)
+        {
+            keyboardState = KeyboardState.Hide;
+        }
 
-        if (OVRInput.Get((OVRInput.Button.Back)))
+        if (OVRInput.GetDown((OVRInput.Button.Back)))
         {
             GoBackToScenarios();
         }

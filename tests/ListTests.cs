@@ -181,7 +181,9 @@ public class ListTests
 
             app.Do("click SearchButton", "click SearchBlock", "key ENTER", "wait 1");
             Assert.Equal(1, Ids()[0]);
-            app.Do("click SearchBlock");
+            app.Do("click SearchBlock", "wait 0.1");
+            Object.FindObjectOfType<ScenariosPage>().keyboard.gameObject.SetActive(false);   // the user closes it
+            app.Do("wait 0.1", "click SearchBlock");
             app.Type("kitchen");
             app.Do("key ENTER");
             Settle(app, 1);
