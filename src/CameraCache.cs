@@ -25,7 +25,7 @@ public class CameraCache : Services.Singleton<CameraCache>
 
     private IEnumerator Start()
     {
-        // Polls once per frame until an object tagged MainCamera is found.
+        // Polls once per frame until an object tagged MainCamera with a Camera is found.
         while (mainCamera == null)
         {
             RefreshMainCamera();
@@ -40,7 +40,7 @@ public class CameraCache : Services.Singleton<CameraCache>
         if (mainCameraObject != null)
         {
             mainCamera = mainCameraObject.GetComponent<Camera>();
-            cullingMask = MainCamera.cullingMask;
+            if (mainCamera != null) cullingMask = mainCamera.cullingMask;
         }
     }
 

@@ -43,7 +43,7 @@ public class CameraRecenter : MonoBehaviour
     internal void ZeroOutCamera()
     {
         var camEulerAngles = GameObject.FindGameObjectWithTag("MainCamera").transform.localEulerAngles;
-        // Removes the base's yaw. A base at 30 goes to 0, and the sphere is set to -30.
+        // Removes the base's yaw. A base at 30 goes to 0, and the sphere turns by -30.
         var adjust = GameObject.FindGameObjectWithTag("CameraBase").transform.localEulerAngles.y;
         GameObject skyboxOld = GameObject.FindGameObjectWithTag("OldSceneSphere");
 
@@ -52,7 +52,7 @@ public class CameraRecenter : MonoBehaviour
             var rotation2 = skyboxOld.transform.localEulerAngles;
             skyboxOld.transform.localEulerAngles = new Vector3(
                 rotation2.x,
-                -adjust,
+                rotation2.y - adjust,
                 rotation2.z
             );
         }

@@ -35,8 +35,8 @@ public class Follow : MonoBehaviour
         float targetAngle = Services.Singleton<CameraCache>.Instance.MainCamera.transform.rotation.eulerAngles.y;
 
 
-        // Raw difference with no wrap: 350 versus 10 counts as 340 degrees.
-        if (Mathf.Abs(srcAngle - targetAngle) > angleThreshold)
+        // Wrapped difference: 350 versus 10 counts as 20 degrees.
+        if (Mathf.Abs(Mathf.DeltaAngle(srcAngle, targetAngle)) > angleThreshold)
         {
             var tmpEulerAngle = targetRoot.rotation.eulerAngles;
             // A factor of deltaTime moves a small fraction of the gap each frame.

@@ -1388,9 +1388,11 @@ public class ImagePlane : MonoBehaviour, IPointerEnterHandler, IMedia, IPointerE
         } else {
             animate(new AnimationData(){ animType = AnimationData.AnimType.SPINZ, spins = -2, dur = 0.6f });
         }
-        // The queue is never cleared, so queued animations are replayed on every later
-        // setInitialEffectState call as well.
-        arrWaitingAnimations.ForEach(delegate(AnimationData animdata) {
+        // The queue is emptied before it is replayed, so a queued UNDO, which calls this again,
+        // does not replay it again.
+        var waitingAnimations = arrWaitingAnimations;
+        arrWaitingAnimations = new List<AnimationData>();
+        waitingAnimations.ForEach(delegate(AnimationData animdata) {
             animate(animdata);
         });
         if(onComplete != null) {

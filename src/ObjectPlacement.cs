@@ -32,13 +32,14 @@ public class ObjectPlacement :MonoBehaviour
             if (rootHolder != null)
             {
                 rootHolder.transform.position = pos;
+                rootHolder.transform.rotation = Quaternion.identity;
             }
 
             var angle = Services.Singleton<CameraCache>.Instance.MainCamera.transform.rotation.eulerAngles;
             angle.x = 0.0f;
             angle.z = 0.0f;
 
-            rootHolder = new GameObject();
+            if (rootHolder == null) rootHolder = new GameObject();
             rootHolder.name = "ObjectHolder";
             isSet = true;
 

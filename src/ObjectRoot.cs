@@ -91,7 +91,8 @@ public class ObjectRoot : MonoBehaviour {
                 {
                     var mainCam = GameObject.FindGameObjectWithTag("MainCamera");
 
-                    hudGO = Instantiate(new GameObject(), mainCam.transform);
+                    hudGO = new GameObject();
+                    hudGO.transform.SetParent(mainCam.transform, false);
                     hudGO.tag = "HUD";
                 }
                 
@@ -99,7 +100,8 @@ public class ObjectRoot : MonoBehaviour {
                 if(fixedPlane == null)
                 {
                     //Make a fixed "plane", i.e. an xy object
-                    fixedPlane = Instantiate(new GameObject(), hudGO.transform);
+                    fixedPlane = new GameObject();
+                    fixedPlane.transform.SetParent(hudGO.transform, false);
                     // One unit ahead in HUD space, the distance ImagePrefab's frustum math
                     // assumes.
                     fixedPlane.transform.localPosition = new Vector3(0, 0, 1);     

@@ -181,9 +181,13 @@ public class PelrafenInteractiveComponent : MonoBehaviour
     {
         if (isDragging)
         {
-            // isDragging clears now, but dragObj and hoveringDropSpot stay set until onDone, which
-            // for model items runs 500 ms later.
+            // The drag state clears now; onDone, which for model items runs 500 ms later, acts on
+            // the dropped item and spot kept here, so a drag begun meanwhile is left alone.
             isDragging = false;
+            var droppedObj = dragObj;
+            var dropSpot = hoveringDropSpot;
+            dragObj = null;
+            hoveringDropSpot = null;
 
             // Restore the hidden hand models
             if (hiddenControllers != null)
@@ -195,34 +199,34 @@ public class PelrafenInteractiveComponent : MonoBehaviour
                 hiddenControllers = null;
             }
 
-            reparentObjForDD(dragObj, hoveringDropSpot, false, () =>
+            reparentObjForDD(droppedObj, dropSpot, false, () =>
             {
 
                 //On successful Drop / Dragging Space
-                if (hoveringDropSpot != null)
+                if (dropSpot != null)
                 {
                     // Placement is recorded before onDrop actions fire, so they see the new state.
                     // The item's onDrop fires before the zone's.
-                    Iris.setDDState(dragObj.getId(), hoveringDropSpot.getId());
+                    Iris.setDDState(droppedObj.getId(), dropSpot.getId());
 
-                    hoveringDropSpot.OnPointerExit(null);
+                    dropSpot.OnPointerExit(null);
                 }
                 else
                 {
-                    Iris.setDDState(dragObj.getId(), null);
+                    Iris.setDDState(droppedObj.getId(), null);
                 }
 
-                Iris.fireActions(dragObj.getObjData().onDrop, dragObj.getId());
+                Iris.fireActions(droppedObj.getObjData().onDrop, droppedObj.getId());
 
-                if (hoveringDropSpot)
+                if (dropSpot)
                 {
-                    Iris.fireActions(hoveringDropSpot.getObjData().onDrop, hoveringDropSpot.getId());
+                    Iris.fireActions(dropSpot.getObjData().onDrop, dropSpot.getId());
                 }
 
-                dragObj = null;
-                hoveringDropSpot = null;
-
-                Iris.onSwitchDraggingState(false);
+                if (!isDragging)
+                {
+                    Iris.onSwitchDraggingState(false);
+                }
             });
         }
     }
@@ -442,7 +446,7 @@ public class PelrafenInteractiveComponent : MonoBehaviour
                 // Runs as the 0.5 s tweens end: restores the scale saved before the drop, then
                 // calls onDone.
                 AsyncUtil.setTimeout(500, () => {
-                    inst.scaletweenxform.localScale = save2;
+                    dragItem.inner.gameObject.transform.localScale = save2;
                     onDone();
                 });
             }

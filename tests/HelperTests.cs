@@ -228,6 +228,9 @@ public class HelperTests
             Host.RunSeconds(0.2f);
             Yaw(-30, head); // scenario yaws are negated in Unity, as ImagePrefab places objects
             Yaw(-130, sphere);
+            typeof(CameraRecenter).GetMethod("ZeroOutCamera", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(recenter, null);
+            Yaw(0, rig);
+            Yaw(-370, sphere); // turned by the base's step, so the sphere keeps its own 10
 
             Iris.look(45f);
             Host.RunSeconds(1.1f);
@@ -237,6 +240,21 @@ public class HelperTests
             Assert.InRange(Turn(45, head.eulerAngles.y), 30, 150);
             Host.RunSeconds(0.6f);
             Yaw(-170, head);
+        }
+    }
+
+    [Fact]
+    public void CameraCacheWaitsUntilTheTaggedObjectHoldsACamera()
+    {
+        using (var app = new App(null))
+        {
+            var head = new GameObject("Head") { tag = "MainCamera" };
+            var cache = new GameObject("CameraCache").AddComponent<CameraCache>();
+            Host.RunFrames(2);
+            Assert.Null(cache.MainCamera);
+            var cam = head.AddComponent<Camera>();
+            Host.RunFrames(1);
+            Assert.Same(cam, cache.MainCamera);
         }
     }
 

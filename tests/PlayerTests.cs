@@ -46,6 +46,7 @@ public class PlayerTests
             app.Do("click Info point");
             app.Until(() => Rendered("o_status").Contains("Points: 10."), 5, "the points in the status text");
             Assert.False(Shown("o_bonus"));
+            Obj("o_bonus").animateHierarchy(new AnimationData { animType = AnimationData.AnimType.UNDO }); // queued until first shown
             app.Do("click Info point");
             app.Until(() => Shown("o_bonus"), 5, "the bonus at 20 points");
             app.Until(() => Shown("o_hint"), 5, "the hint from the scene timer");
@@ -92,6 +93,25 @@ public class PlayerTests
             app.Until(() => !Shown("o_placed"), 5, "the placed text hiding");
             Assert.Equal("0", Points);
             Assert.Same(crate.parent.transform, crate.transform.parent);
+        }
+    }
+
+    [Fact]
+    public void ModelCrateLandsOnTheShelfWhileAnotherDragBeginsBeforeItsDropEnds()
+    {
+        using (var app = new App())
+        {
+            Launch(app, "learner@example.com", "learner123");
+            Iris.GetObjectById("o_crate").src = "crate.glb"; // a model item: its drop ends 500 ms later
+            ImagePlane info = Obj("o_info");
+            app.Do("press Crate", "hover Shelf", "release");
+            PelrafenInteractiveComponent.setDragItem(info);
+            app.Do("wait 1");
+            Assert.Same(info, PelrafenInteractiveComponent.dragObj);
+            Assert.True(Shown("o_placed"));
+            Assert.Equal("5", Points);
+            PelrafenInteractiveComponent.dropDragItem();
+            Assert.Same(info.parent.transform, info.transform.parent);
         }
     }
 

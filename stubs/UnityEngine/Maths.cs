@@ -20,7 +20,7 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
         static float Repeat(float t, float length) { return Clamp(t - (float)Math.Floor(t / length) * length, 0f, length); }
 
-        static float DeltaAngle(float current, float target)
+        public static float DeltaAngle(float current, float target)
         {
             float d = Repeat(target - current, 360f);
             return d > 180f ? d - 360f : d;
