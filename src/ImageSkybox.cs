@@ -31,7 +31,8 @@ public class ImageSkybox : BaseSkyBox
             yield return null;
         }
         Texture2D tex = null;
-        if(File.Exists(TalnoFen.Iris.GetCurrentScene().getImageFullPath())){
+        bool hasImage = File.Exists(TalnoFen.Iris.GetCurrentScene().getImageFullPath());
+        if(hasImage){
             AsyncUtil.AsyncFileRead(Iris.GetCurrentScene().getImageFullPath(),(fileData)=>{
                 // LoadImage resizes this 2x2 placeholder to the image's size.
                 tex = new Texture2D(2, 2, TextureFormat.RGBA32,false);
@@ -44,7 +45,7 @@ public class ImageSkybox : BaseSkyBox
         }
         // Waits for the read callback to assign the texture before timing starts; a missing image
         // file is never read, so timing starts without it.
-        while(tex==null && File.Exists(Iris.GetCurrentScene().getImageFullPath())){
+        while(tex==null && hasImage){
             yield return null;
         }
         // Scene duration is in milliseconds while Update adds seconds, so 5000 becomes 5.0.
